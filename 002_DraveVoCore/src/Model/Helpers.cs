@@ -1,0 +1,23 @@
+using System;
+using System.Text.RegularExpressions;
+
+
+namespace DraveVo.Core.Model
+{
+    public static class Helpers
+    {
+        /// <summary>
+        /// Matches runs of whitespace, hyphens and underscores.
+        /// </summary>
+        private static readonly Regex NameNormalizationRegex = new Regex(@"[\s-_]+", RegexOptions.Compiled);
+
+        /// <summary>
+        /// E.g. " my - sample " gives "MY_SAMPLE".
+        /// </summary>
+        public static string GetNormalizedName(string name)
+        {
+            var normalized = name.ToUpper().Trim();
+            return NameNormalizationRegex.Replace(normalized.ToUpper(), "_");
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using log4net;
+using DraveVo.ExternalInterface.MsReportAnalysis.Model.Input;
+
+namespace DraveVo.ExternalInterface.MsReportAnalysis.Model
+{
+    internal class MsReportPythonServerAnalysisProvider : IMsReportAnalysisProvider
+    {
+        public ILog Log { get; }
+
+        public MsReportPythonServerAnalysisProvider(IMsReportPythonServer server)
+        {
+            Log = LogManager.GetLogger(GetType());
+            Server = server;
+        }
+
+        public IMsReportPythonServer Server { get; set; }
+
+        public async Task<MsReportAnalysisResult> PerformAnalysisAsync(MsReportInputs inputs)
+        {
+            Log.Debug("Talking to server @ " + Server.Address);
+            var proteoResult = await Server.GetResultForInputAsync(inputs);
+
+            return proteoResult;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace DraveVo.ExternalInterface.MsReportAnalysis.Model
+{
+    internal class MsReportPythonServerRequestObject
+    {
+        public MsReportPythonServerRequestObject(byte[] zipBytes)
+        {
+            ZipBytes = zipBytes;
+        }
+
+        public byte[] ZipBytes { get; set; }
+    }
+}

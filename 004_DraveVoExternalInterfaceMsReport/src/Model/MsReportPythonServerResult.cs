@@ -1,0 +1,7 @@
+namespace DraveVo.ExternalInterface.MsReportAnalysis.Model
+{
+    internal class MsReportPythonServerResult
+    {
+        public byte[]? ZipBytes { get; set; }
+    }
+}

@@ -1,0 +1,319 @@
+using DraveVo.Core;
+using DraveVo.Core.Analysis;
+using DraveVo.Core.Model;
+using DraveVo.In.Spectronaut.Tasks;
+
+namespace DraveVo.In.Spectronaut;
+
+public class SpectronautDataSource : ProteomicsDataSource
+{
+    private SpectronautDataSource()
+    {
+        Name = "Spectronaut";
+    }
+
+    public SpectronautDataSource(string version) : this()
+    {
+        Version = version;
+        // Field initializers run before constructor bodies, so designFileDefinition is already set
+        // when InitFilter reads it.
+        ResultFileFilter = InitFilter();
+    }
+
+    public override string ResultFileFilter { get; }
+
+    /// <summary>
+    /// Builds an open-file dialog filter: with the default suffix this gives "Spectronaut design
+    /// file (*_ConditionSetup.tsv)|*_ConditionSetup.tsv".
+    /// </summary>
+    private string InitFilter()
+    {
+        switch (designFileDefinition.SourceFileIndicatorType)
+        {
+            case SourceFileIndicatorType.Suffix :
+                var suffix = designFileDefinition.SourceFileIndiciatorContent;
+                return $"{Name} design file (*{suffix})|*{suffix}";
+            default :
+                throw new NotImplementedException();
+        }
+    }
+
+    private readonly SourceFileDefinition designFileDefinition = new()
+    {
+        DisplayName              = "design file",
+        SourceFileIndicatorType  = Constants.Global.SpectronautDesignFileStringPosition,
+        SourceFileIndiciatorContent = Constants.Global.SpectronautDesignFileString,
+        FileNameRegex            = null
+    };
+
+    private readonly SourceFileDefinition proteinFileDefinition = new()
+    {
+        DisplayName              = "protein file",
+        SourceFileIndicatorType  = Constants.Global.SpectronautProteinFileStringPosition,
+        SourceFileIndiciatorContent = Constants.Global.SpectonautProteinFileString,
+        FileNameRegex            = null
+    };
+
+    /// <summary>
+    /// Only samples are yielded; the groups come from the same parse and are dropped.
+    /// </summary>
+    public override IEnumerable<IDisplayableSampleItem> GetSampleItems(string designFile)
+    {
+        var (samples, groups) = GetSamplesAndGroups(designFile);
+        foreach (var item in samples)
+            yield return item;
+    }
+
+    /// <summary>
+    /// Collects every problem found rather than stopping at the first, so the caller can show all
+    /// messages together.
+    /// </summary>
+    public override (bool Success, List<string> Messages) CheckIfCanImport(string filename)
+    {
+        if (filename == null || string.IsNullOrWhiteSpace(filename))
+            return (false, new List<string> { "Empty filename" });
+
+        var retVal   = true;
+        var messages = new List<string>();
+
+        if (!File.Exists(filename))
+        {
+            retVal = false;
+            messages.Add("Selected file does not exist " + filename);
+        }
+
+        if (!designFileDefinition.IsFileNameValid(filename))
+        {
+            retVal = false;
+            messages.Add("Selected filename " + filename +
+                         " is not a valid Spectronaut design filename.");
+        }
+        else
+        {
+            // A file name no longer than the suffix has no run-specific prefix, so it is treated
+            // as empty without calling the parser.
+            var baseOfTheName = Path.GetFileName(filename).Length <= designFileDefinition.SourceFileIndiciatorContent.Length ?
+                    string.Empty :
+                    GetResultSpecificPartOfTheName(filename,designFileDefinition);
+
+            if (string.IsNullOrWhiteSpace(baseOfTheName))
+            {
+                retVal = false;
+                messages.Add("Selected file " + filename +
+                             " is not a valid Spectronaut design filename, because the base of the name is empty.");
+            }
+            else
+            {
+                var dir   = Path.GetDirectoryName(filename);
+                // Every definition must have a match somewhere in the folder; the protein file is
+                // not required to share the design file's prefix here.
+                var files = Directory.GetFiles(dir);
+
+                var allDefs = new List<SourceFileDefinition> { designFileDefinition, proteinFileDefinition, };
+                foreach (var def in allDefs)
+                    if (!files.Any(def.IsFileNameValid))
+                    {
+                        retVal = false;
+                        messages.Add(
+                            $"No valid file of type ({def.SourceFileIndiciatorContent}) in {dir}");
+                    }
+            }
+        }
+
+        return (retVal, messages);
+    }
+
+    /// <summary>
+    /// For "C:\x\Exp1_ConditionSetup.tsv" this returns "C:\x\Exp1".
+    /// </summary>
+    public override string GetRootNameWithPath(string filename)
+    {
+        var dir = Path.GetDirectoryName(filename);
+
+        var baseOfTheName = GetResultSpecificPartOfTheName(filename, designFileDefinition);
+
+        var combine = Path.Combine(dir, baseOfTheName);
+        return combine;
+    }
+
+    /// <summary>
+    /// Strips the definition's suffix from the bare file name, e.g. "Exp1_ConditionSetup.tsv" gives
+    /// "Exp1"; throws if the suffix is absent. A null definition falls back to the design file.
+    /// </summary>
+    internal string GetResultSpecificPartOfTheName(string filename, SourceFileDefinition? def = null)
+    {
+        def ??= designFileDefinition;
+        var name = Path.GetFileName(filename);
+        switch (def.SourceFileIndicatorType)
+        {
+            case SourceFileIndicatorType.Suffix :
+                if (!name.EndsWith(def.SourceFileIndiciatorContent))
+                    throw new ArgumentException(
+                        $"File ({name}) is not a valid type ({def.SourceFileIndiciatorContent})");
+                return name.Substring(0, name.Length - def.SourceFileIndiciatorContent.Length);
+            default :
+                throw new NotImplementedException();
+        }
+    }
+
+    /// <summary>
+    /// Reads a tab-separated condition setup file whose first line is the header; columns are
+    /// located by case-insensitive substring match, so header order does not matter.
+    /// </summary>
+    public SpectronautDesign GetDesign(string? fileToRead)
+    {
+        var retVal = new SpectronautDesign();
+
+        var lines = File.ReadAllLines(fileToRead!);
+
+        var headerline = lines[0];
+        var retCsv     = headerline.Split(new string[] { "\t" }, StringSplitOptions.None).ToList();
+
+        // FindIndex returns -1 when a header is missing, and indexing a row with -1 then throws.
+        var filenameColumnIndex = retCsv.FindIndex(x =>
+              x.ToUpper().Contains("FILE NAME"));
+        var referenceIndex = retCsv.FindIndex(x =>
+              x.ToUpper().Contains("IS REFERENCE"));
+        var runColumnIndex  = retCsv.FindIndex(x => x.ToUpper().Contains("RUN LABEL"));
+        var conditionColumn = retCsv.FindIndex(x => x.ToUpper().Contains("CONDITION"));
+        var replicateColumn = retCsv.FindIndex(x => x.ToUpper().Contains("REPLICATE"));
+        // Any header containing "#" counts as the order column, and the first such header wins.
+        var orderColumn     = retCsv.FindIndex(x => x.ToUpper().Contains("#"));
+
+        var content = lines.Skip(1);
+
+        retVal.HeaderColumns = retCsv;
+
+        var entries = new List<SpectronautConditionSetupEntry>();
+
+        foreach (var line in content)
+        {
+            var lineSpl  = line.Split('\t');
+            var condition =
+                lineSpl[conditionColumn] !=
+                Constants.Global.SpectronautNotDefinedConditionString
+                    ? lineSpl[conditionColumn]
+                    : string.Empty;
+
+            var entry = new SpectronautConditionSetupEntry
+            {
+                OriginalIndex = int.TryParse(lineSpl[orderColumn], out var o) ? o : 0,
+                RunLabel = lineSpl[runColumnIndex],
+                MarkedAsReference =
+                    bool.TryParse(lineSpl[referenceIndex], out var isReference) && isReference,
+                Replicate = lineSpl[replicateColumn],
+                Condition = condition,
+                Filename  = lineSpl[filenameColumnIndex]
+            };
+
+            entries.Add(entry);
+        }
+
+        retVal.Entries = entries;
+
+        return retVal;
+    }
+
+    /// <summary>
+    /// Builds one display item per row in order-column order, and one group per distinct condition.
+    /// </summary>
+    public (
+            List<IDisplayableSampleItem>? Items,
+            List<IDisplayableSampleGroupItem>? Groups) 
+        GetSamplesAndGroups(
+            SpectronautDesign design)
+    {
+        List<IDisplayableSampleItem> displayableItems = new();
+        List<IDisplayableSampleGroupItem> displayableGroups = new();
+        foreach (var entry in design.Entries.OrderBy(x => x.OriginalIndex))
+        {
+            // Two rows with the same condition and replicate get the same sample name.
+            var name = string.IsNullOrEmpty(entry.Condition) ?
+                    "AutoGeneratedSampleName_" + entry.Replicate :
+                    entry.Condition + "_" + entry.Replicate;
+
+            var displayable = new GenericDisplayableSampleItem(
+                    entry.RunLabel,
+                    new ProteomicsSample
+                    { 
+                        Name = name,
+                        FileNames = entry.Filename.Split(';').ToList(),
+                    });
+
+            if (entry.MarkedAsReference)
+                displayable.InfoTags.Add(Core.Constants.ProteomicsSampleExtraFeatures.SuggestedAsReference);
+
+            displayableItems.Add(displayable);
+            if (!string.IsNullOrWhiteSpace(entry.Condition))
+            {
+                var normGroupName = GetNormalizedName(entry.Condition);
+                // Groups are matched by normalized name ignoring case, so the group keeps the
+                // spelling of the first condition seen.
+                var existingGroup =
+                    displayableGroups.SingleOrDefault(x =>
+                            GetNormalizedName(x.Key).Equals(normGroupName, StringComparison.OrdinalIgnoreCase));
+                if (existingGroup == null)
+                {
+                    existingGroup = new DisplayableSampleGroupItem(entry.Condition, null);
+                    displayableGroups.Add(existingGroup);
+                }
+
+                existingGroup.Samples.Add(displayable);
+                displayable.Groups.Add(existingGroup);
+            }
+        }
+
+        return (displayableItems, displayableGroups);
+    }
+
+    public (
+            List<IDisplayableSampleItem>? Items,
+            List<IDisplayableSampleGroupItem>?
+                Groups) GetSamplesAndGroups(
+            string designFile)
+    {
+        var parsedInput = GetDesign(designFile);
+        return GetSamplesAndGroups(parsedInput);
+    }
+
+    public string GetProteinFileName(string designFile)
+    {
+        return GetStandardizedFileName(designFile, proteinFileDefinition);
+    }
+
+    /// <summary>
+    /// The target name is the design file's prefix plus the definition's suffix, in the design
+    /// file's folder.
+    /// </summary>
+    private string GetStandardizedFileName(string designFile, SourceFileDefinition sourceFileDefinition)
+    {
+        var dir = Path.GetDirectoryName(designFile);
+
+        var baseOfTheName = GetResultSpecificPartOfTheName(designFile, designFileDefinition);
+
+        switch (sourceFileDefinition.SourceFileIndicatorType)
+        {
+            case SourceFileIndicatorType.Suffix :
+                var combine = Path.Combine(dir, baseOfTheName + sourceFileDefinition.SourceFileIndiciatorContent);
+                return combine;
+            default :
+                throw new NotImplementedException();
+        }
+    }
+
+    /// <summary>
+    /// Returns every .fasta or .fa file in the design file's folder, matched case-insensitively; it
+    /// is empty when the folder does not exist.
+    /// </summary>
+    public List<string> TryGetFastas(string designFile)
+    {
+        var dir = Path.GetDirectoryName(designFile);
+        if (!Directory.Exists(dir))
+            return new List<string>();
+        var files = Directory.GetFiles(dir);
+        var fastas =
+            files.Where(x => x.EndsWith(".fasta", StringComparison.OrdinalIgnoreCase) || x.EndsWith(".fa", StringComparison.OrdinalIgnoreCase))
+                 .ToList();
+        return fastas;
+    }
+}
