@@ -16,7 +16,7 @@ namespace DraveVo.Core.Utils
         /// </summary>
         /// <param name="sequenceEnumerable">AA sequence to create frags from.</param>
         /// <returns>Frags of the AA sequence.</returns>
-        public static IEnumerable<AASegment> GetSegments(IEnumerable<AminoAcid> sequenceEnumerable)
+        public static IEnumerable<AASegment> GetSegments(this IEnumerable<AminoAcid> sequenceEnumerable)
         {
             // Materialized once so the source is enumerated a single time and can be indexed.
             var sequence = sequenceEnumerable.ToList();
@@ -58,7 +58,7 @@ namespace DraveVo.Core.Utils
         /// <param name="flag">Flag to set and mark.</param>
         /// <param name="start">Start position to mark from.</param>
         /// <param name="length">End length to mark with.</param>
-        public static void Mark(AminoAcid[] sequence, AAFlag flag, int start, int length)
+        public static void Mark(this AminoAcid[] sequence, AAFlag flag, int start, int length)
         {
             // Covers start to start + length - 1; zero or negative length marks nothing, and
             // indices past the array throw.
@@ -77,7 +77,7 @@ namespace DraveVo.Core.Utils
         /// </summary>
         /// <param name="sequence">Sequence to modify.</param>
         /// <returns>Sequence replaced with L instead of I</returns>
-        public static string RemoveIsoleucine(string sequence)
+        public static string RemoveIsoleucine(this string sequence)
         {
             return sequence.Replace('I', 'L');
         }

@@ -88,6 +88,33 @@ namespace DraveVo.Data.Containers
         /// </summary>
         public void RegisterAccessor(string name, DataAccessor accessor) => accessorMap[name] = accessor;
 
+        /// <summary>
+        /// Registers the accessor under a second name as well and returns it.
+        /// </summary>
+        public DataAccessor RegisterAccessorToName(string name, DataAccessor accessor)
+        {
+            RegisterAccessor(name, accessor);
+            return accessor;
+        }
+
+        /// <summary>
+        /// A new dynamic accessor under the name, replacing any accessor mapped to it.
+        /// </summary>
+        public DataAccessor CreateAndRegisterDynamicAccessorToName(string name, Type returnType)
+        {
+            return RegisterAccessorToName(name, new DynamicAccessor(name, returnType));
+        }
+
+        /// <summary>
+        /// The item type's member of that name when it has one, otherwise a new dynamic accessor.
+        /// </summary>
+        public DataAccessor AutoCreateAndRegisterAccessor(string name, Type returnType)
+        {
+            return GetAccessor(name) ?? CreateAccessor(name, returnType);
+        }
+
+        public DataAccessor GetRegisteredAccessorOrDefault(string name) => GetAccessor(name);
+
         // enumerators
         IEnumerator<object> IEnumerable<object>.GetEnumerator() => GetEnumerator() as System.Collections.Generic.IEnumerator<object>;
         public System.Collections.IEnumerator GetEnumerator() => Items.GetEnumerator();

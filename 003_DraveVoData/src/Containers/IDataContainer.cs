@@ -15,5 +15,6 @@ namespace DraveVo.Data.Containers
         DataAccessor GetAccessor(string name);
         DataAccessor CreateAccessor(string name, Type returnType);
         void RegisterAccessor(string name, DataAccessor accessor);
+        DataAccessor GetRegisteredAccessorOrDefault(string name);
     }
 }

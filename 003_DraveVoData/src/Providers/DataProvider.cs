@@ -22,6 +22,10 @@ namespace DraveVo.Data.Providers
         /// </summary>
         public object GetData(Type type) => items.FirstOrDefault(i => i.Type == type)?.Instance;
 
+        public bool Contains(string key) => keys.Contains(key);
+
+        public bool Contains(Type type) => items.Any(i => i.Type == type);
+
         public void Add(object instance, Type type = null, string key = null)
         {
             if (instance == null) throw new ArgumentNullException(nameof(instance));

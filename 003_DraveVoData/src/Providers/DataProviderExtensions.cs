@@ -12,6 +12,8 @@ namespace DraveVo.Data.Providers
         /// </summary>
         public static T GetData<T>(this DataProvider dataProvider, string key) where T : class => dataProvider.GetData(key) as T;
 
+        public static bool Contains<T>(this DataProvider dataProvider) => dataProvider.Contains(typeof(T));
+
         // instanced item
         public static void Add<T>(this DataProvider dataProvider, T instance) where T : class => dataProvider.Add(instance, typeof(T), typeof(T).Name);
 
