@@ -46,7 +46,7 @@ namespace DraveVo.In.MsReport
             return Path.Combine(directoryName, rootName);
         }
 
-        public override (bool CanImport, List<string> Reasons) CheckIfCanImport(string filename)
+        public override (bool, List<string> reasonsForIncompatibility) CheckIfCanImport(string filename)
         {
             // Returns early because the path checks below cannot run on an empty name.
             if (filename == null || string.IsNullOrWhiteSpace(filename))
@@ -206,7 +206,7 @@ namespace DraveVo.In.MsReport
         public static string MsReportProtein = Global.ProteinFileExtension;
     }
 
-    public class MsReportDesignDefinition
+    public partial class MsReportDesignDefinition
     {
         public string SampleName { get; set; }
         public string ReplicateName { get; set; }

@@ -9,7 +9,7 @@ namespace DraveVo.In.MsReport
     /// This is one experiment design row, linking a bioreplicate and a technical replicate with
     /// their keys to a file name.
     /// </summary>
-    public class MsReportDesignDefinition
+    public partial class MsReportDesignDefinition
     {
         public string OriginalBioreplicate
         {

@@ -68,7 +68,7 @@ internal class TsvDataMapperInstance
     {
         // One-to-one definitions transform the single value; if there is no transformer or it
         // returns null, the raw value is stored.
-        if (Definition is ITsvToEntityMapperDefinitionOneToOne)
+        if (Definition is null or ITsvToEntityMapperDefinitionOneToOne)
         {
             var x = Transformer?.Transform(sourceValue) ?? sourceValue;
             Accessor.SetValue(instance, x);

@@ -59,6 +59,13 @@ namespace DraveVo.In.MsReport
     }
 
     /// <summary>
+    /// A definition of this kind maps one column to one value of the entity.
+    /// </summary>
+    internal interface ITsvToEntityMapperDefinitionOneToOne : ITsvToEntityMapperDefinition
+    {
+    }
+
+    /// <summary>
     /// A definition of this kind gets a dictionary accessor, holding one entry per sample or group.
     /// </summary>
     internal interface ITsvToEntityMapperDefinitionOneToMany : ITsvToEntityMapperDefinition

@@ -68,7 +68,7 @@ public class SpectronautDataSource : ProteomicsDataSource
     /// Collects every problem found rather than stopping at the first, so the caller can show all
     /// messages together.
     /// </summary>
-    public override (bool Success, List<string> Messages) CheckIfCanImport(string filename)
+    public override (bool, List<string> reasonsForIncompatibility) CheckIfCanImport(string filename)
     {
         if (filename == null || string.IsNullOrWhiteSpace(filename))
             return (false, new List<string> { "Empty filename" });
