@@ -51,6 +51,8 @@ namespace DraveVo.In.ProteomeDiscoverer
         /// Cancellation is checked between stages and returns at once, so the provider may be left
         /// holding only some containers, with links only partly made.
         /// </summary>
+        public void Load(DataProvider dataProvider) => LoadDataInto(dataProvider, CancellationToken.None);
+
         public void LoadDataInto(DataProvider provider, CancellationToken cancellationToken)
         {
             // load analysis definition

@@ -119,7 +119,7 @@ public class ResultContext : SQLiteContext
    public EntityDataContainer<T> CreateContainer<T>(
       string entityName,
       DataType entityDataType,
-      DataTypeSubsetDetail detail,
+      DataTypeSubsetDetail detail = null,
       List<string> requiredPropertyNames = null) where T : DynamicEntity, new()
    {
       var stopwatch = Stopwatch.StartNew();
