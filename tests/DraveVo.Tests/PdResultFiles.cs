@@ -1,0 +1,86 @@
+using System.Data.SQLite;
+using DraveVo.In.ProteomeDiscoverer.Constants;
+
+namespace DraveVo.Tests;
+
+/// <summary>
+/// Writes a small .pdResult and .pdResultView: two samples, three proteins, peptide groups and
+/// PSMs with their connection tables, and one protein filter subset holding P1 and P2.
+/// </summary>
+internal static class PdResultFiles
+{
+    public const string SubsetFilter = "Proteins where Accession is not P3";
+
+    private static void Execute(string file, string sql)
+    {
+        using var connection = new SQLiteConnection($"Data Source={file}");
+        connection.Open();
+        using var command = connection.CreateCommand();
+        command.CommandText = sql;
+        command.ExecuteNonQuery();
+    }
+
+    private static string Escape(string text) => text.Replace("'", "''");
+
+    public static string Write(string folder)
+    {
+        var result = Path.Combine(folder, "run.pdResult");
+        var workflow = "<Workflow WorkflowType=\"{0}\"><WorkflowTree><WorkflowNode Category=\"Sequence Database Search\" FriendlyName=\"Search\">" +
+                       "<ProcessingNodeParameters><ProcessingNodeParameter Name=\"Static_C\" IntendedPurpose=\"StaticModification\">" +
+                       "&lt;Modification Name=\"Carbamidomethyl\" UnimodAccession=\"4\" AminoAcids=\"C\" /&gt;</ProcessingNodeParameter>" +
+                       "</ProcessingNodeParameters></WorkflowNode></WorkflowTree></Workflow>";
+        var analysis = "<AnalysisDefinition><StudyDefinition><QuanMethods /><Samples>" +
+                       "<Sample Key=\"F1\" Name=\"Control\" FileName=\"C:/raw/a.raw\" /><Sample Key=\"F2\" Name=\"Treated\" FileName=\"C:/raw/b.raw\" />" +
+                       "</Samples></StudyDefinition><GroupingAndQuantificationExtensionSettings><QuanRatios><QuanRatio>" +
+                       "<SampleGroupInNumerator><SampleGroup Key=\"F2\" /></SampleGroupInNumerator><SampleGroupInDenominator><SampleGroup Key=\"F1\" /></SampleGroupInDenominator>" +
+                       "</QuanRatio></QuanRatios></GroupingAndQuantificationExtensionSettings></AnalysisDefinition>";
+
+        Execute(result, $@"
+CREATE TABLE SchemaInfo (SoftwareVersion TEXT); INSERT INTO SchemaInfo VALUES ('2.5.0.400');
+CREATE TABLE AnalysisDefinition (AnalysisDefinitionXml TEXT, Version INTEGER); INSERT INTO AnalysisDefinition VALUES ('{Escape(analysis)}', 1);
+CREATE TABLE Workflows (WorkflowXML TEXT, SoftwareVersion TEXT);
+INSERT INTO Workflows VALUES ('{Escape(string.Format(workflow, "Processing"))}', '2.5.0.400'), ('{Escape(string.Format(workflow, "Consensus"))}', '2.5.0.400');
+CREATE TABLE DataTypes (DataTypeID INTEGER, DataTypeIdentifier TEXT, Name TEXT, TableName TEXT);
+INSERT INTO DataTypes VALUES (1, '{EntityInfo.Protein.Guid}', 'Proteins', 'Proteins'), (2, '{EntityInfo.Peptide.Guid}', 'Peptide Groups', 'PeptideGroups'),
+  (3, '{EntityInfo.PeptideSpectrumMatch.Guid}', 'PSMs', 'Psms'), (4, '{EntityInfo.ProteinGroup.Guid}', 'Protein Groups', 'ProteinGroups');
+CREATE TABLE DataTypesColumns (ColumnID INTEGER, DataTypeID INTEGER, DBColumnName TEXT, Property_DisplayName TEXT, Property_SemanticDescription TEXT,
+  Property_Guid TEXT, EnumDataTypeID INTEGER, DataDistributionMapID INTEGER);
+INSERT INTO DataTypesColumns VALUES
+  (1, 1, 'UniqueSequenceID', 'ID', '', '', 0, 0), (2, 1, 'Accession', 'Accession', '', '', 0, 0), (3, 1, 'Description', 'Description', '', '', 0, 0),
+  (4, 1, 'Sequence', 'Sequence', '', '', 0, 0), (5, 1, 'FastaTitleLines', 'Fasta Title Lines', '', '', 0, 0),
+  (6, 2, 'PeptideGroupID', 'ID', '', '', 0, 0), (7, 2, 'Sequence', 'Sequence', '', '', 0, 0),
+  (8, 3, 'WorkflowID', 'Workflow', '', '', 0, 0), (9, 3, 'PeptideID', 'ID', '', '', 0, 0), (10, 3, 'Sequence', 'Sequence', '', '', 0, 0),
+  (11, 3, 'SpectrumFileName', 'Spectrum File', '', '', 0, 0), (12, 3, 'BestSiteProbabilities', 'Best Sites', '', '', 0, 0),
+  (13, 4, 'ProteinGroupID', 'ID', '', '', 0, 0);
+CREATE TABLE DataTypesIDColumns (ColumnID INTEGER, Rank INTEGER); INSERT INTO DataTypesIDColumns VALUES (1, 1), (6, 1), (8, 1), (9, 2), (13, 1);
+CREATE TABLE EnumDataTypes (EnumDataTypeID INTEGER, IsFlagsEnum INTEGER);
+CREATE TABLE EnumDataTypeValues (EnumDataTypeID INTEGER, Value INTEGER, Abbreviation TEXT);
+CREATE TABLE DataDistributionMaps (DataDistributionMapID INTEGER, CustomDataTypeID INTEGER);
+CREATE TABLE DataDistributionBoxes (DataDistributionMapID INTEGER, Name TEXT, Position INTEGER);
+CREATE TABLE CustomDataTypes (CustomDataTypeID INTEGER, SystemType TEXT);
+CREATE TABLE ConnectedDataTypes (DataTypeID1 INTEGER, DataTypeID2 INTEGER, ConnectedTableName TEXT);
+INSERT INTO ConnectedDataTypes VALUES (2, 3, 'PeptideGroupsPsms'), (1, 3, 'ProteinsPsms'), (4, 1, 'ProteinGroupsProteins');
+CREATE TABLE Proteins (UniqueSequenceID INTEGER, Accession TEXT, Description TEXT, Sequence TEXT, FastaTitleLines TEXT);
+INSERT INTO Proteins VALUES (11, 'P1', 'RecName: Full=First protein;', 'MPEPTIDECKAPEPTIDECK', '>P1 source=""uniprot,https://uniprot.example/P1""'),
+  (12, 'P2', 'Second', 'MSAMPLERCK', '>P2'), (13, 'P3', 'Third', 'MOTHERK', '>P3');
+CREATE TABLE PeptideGroups (PeptideGroupID INTEGER, Sequence TEXT);
+INSERT INTO PeptideGroups VALUES (21, 'PEPTIDECK'), (22, 'SAMPLERCK'), (23, 'OTHERK');
+CREATE TABLE Psms (WorkflowID INTEGER, PeptideID INTEGER, Sequence TEXT, SpectrumFileName TEXT, BestSiteProbabilities TEXT);
+INSERT INTO Psms VALUES (1, 31, 'PEPTIDECK', 'a.raw', 'T4(Phospho): 99.2; C8(Carbamidomethyl): 100'), (1, 32, 'PEPTIDECK', 'b.raw', ''),
+  (1, 33, 'SAMPLERCK', 'b.raw', 'S1(Phospho): 40'), (1, 34, 'SAMPLERCK', 'c.raw', ''), (1, 35, 'OTHERK', 'a.raw', '');
+CREATE TABLE PeptideGroupsPsms (PeptideGroupsPeptideGroupID INTEGER, PsmsWorkflowID INTEGER, PsmsPeptideID INTEGER);
+INSERT INTO PeptideGroupsPsms VALUES (21, 1, 31), (21, 1, 32), (22, 1, 33), (22, 1, 34), (23, 1, 35);
+CREATE TABLE ProteinsPsms (ProteinsUniqueSequenceID INTEGER, PsmsWorkflowID INTEGER, PsmsPeptideID INTEGER);
+INSERT INTO ProteinsPsms VALUES (11, 1, 31), (11, 1, 32), (12, 1, 33), (12, 1, 34), (13, 1, 35);
+CREATE TABLE ProteinGroups (ProteinGroupID INTEGER); INSERT INTO ProteinGroups VALUES (41);
+CREATE TABLE ProteinGroupsProteins (ProteinGroupsProteinGroupID INTEGER, ProteinsUniqueSequenceID INTEGER);
+INSERT INTO ProteinGroupsProteins VALUES (41, 11), (41, 12);");
+
+        Execute(Path.ChangeExtension(result, ".pdResultView"), $@"
+CREATE TABLE DataTypeSubsets (SubsetID INTEGER, DataTypeID INTEGER); INSERT INTO DataTypeSubsets VALUES (1, 1), (2, 3);
+CREATE TABLE DataTypeSubsetDetails (SubsetID INTEGER, Name TEXT, TableName TEXT, CreationHint TEXT, ItemCount INTEGER);
+INSERT INTO DataTypeSubsetDetails VALUES (1, 'Filtered proteins', 'ProteinsSubset1', '{SubsetFilter}', 2);
+CREATE TABLE ProteinsSubset1 (UniqueSequenceID INTEGER); INSERT INTO ProteinsSubset1 VALUES (11), (12);");
+        return result;
+    }
+}
