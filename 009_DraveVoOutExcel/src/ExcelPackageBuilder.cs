@@ -18,8 +18,6 @@ public class ExcelPackageBuilder
 
     public ExcelPackageBuilder(DataProvider provider)
     {
-        ExcelPackage.LicenseContext = LicenseContext.Commercial;
-
         this.provider = provider;
 
         engine = new PythonEngine(provider);

@@ -16,6 +16,11 @@ public class PdDisplayableSampleItem : GenericDisplayableSampleItem
     }
 
     public SampleInfo[] SampleInfos { get; }
+
+    /// <summary>
+    /// The quantification channel a TMT sample was measured in.
+    /// </summary>
+    public string? ChannelName => SampleInfos.FirstOrDefault()?.ChannelName;
 }
 
 /// <summary>

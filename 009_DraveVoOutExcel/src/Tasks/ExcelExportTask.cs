@@ -45,7 +45,7 @@ public class ExcelExportTask : DraveVoTask
         {
             await using FileStream fileStream = File.Create(outputFileName);
 
-            await excelPackage.SaveAsAsync(fileStream);
+            excelPackage.SaveAs(fileStream);
         }
         catch (IOException)
         {
@@ -61,7 +61,7 @@ public class ExcelExportTask : DraveVoTask
 
             await using FileStream fileStream = File.Create(alternativeOutputPath);
 
-            await excelPackage.SaveAsAsync(fileStream);
+            excelPackage.SaveAs(fileStream);
         }
     }
 

@@ -34,6 +34,7 @@ public record SampleInfo
     [XmlAttribute] public string Key { get; set; }
     [XmlAttribute] public string Name { get; set; }
     [XmlAttribute] public string FileName { get; set; }
+    [XmlAttribute] public string ChannelName { get; set; }
 }
 
 public class GroupingAndQuantificationExtensionSettings

@@ -1,0 +1,34 @@
+# Shared by the layouts: the run's options and the helpers that columns call.
+config = dataprovider.GetData("configuration")
+
+def value_of_defining_item(ctx):
+    # A per-sample or per-group column shows the value stored under its sample's or group's key.
+    values = ctx.Value
+    key = ctx.ColumnDefiningItem.Key
+    ctx.Value = values[key] if values is not None and values.ContainsKey(key) else None
+
+def per_item(ctx):
+    ctx.BeforeRowValueChanged += value_of_defining_item
+
+def color_scale(ctx):
+    # Ratios are colored from MinColorValue over MidColorValue to MaxColorValue.
+    from OfficeOpenXml.ConditionalFormatting import eExcelConditionalFormattingValueObjectType as kind
+    rule = ctx.Worksheet.ConditionalFormatting.AddThreeColorScale(ctx.DataRange)
+    rule.LowValue.Type = kind.Num
+    rule.LowValue.Value = config.MinColorValue
+    rule.MiddleValue.Type = kind.Num
+    rule.MiddleValue.Value = config.MidColorValue
+    rule.HighValue.Type = kind.Num
+    rule.HighValue.Value = config.MaxColorValue
+
+def hyperlinks(ctx):
+    # With CreateHyperlinks, an accession links to the first source its FASTA header names.
+    def link(c):
+        links = c.RowItem.HyperLinkMap
+        for source in links.Keys:
+            if links[source]:
+                from System import Uri
+                c.ValueRange.Hyperlink = Uri(links[source])
+                break
+    if config.CreateHyperlinks:
+        ctx.BeforeRowValueChanged += link
