@@ -1,6 +1,9 @@
 using DraveVo.Core.Configuration;
 using DraveVo.Data.Providers;
+using DraveVo.Core.Model;
 using DraveVo.In.MsReport;
+using DraveVo.In.ProteomeDiscoverer;
+using DraveVo.In.ProteomeDiscoverer.Model;
 using DraveVo.Processor;
 using OfficeOpenXml;
 using Xunit;
@@ -46,5 +49,66 @@ public class ExportTests
         Assert.Equal(200.0, sheet.Cells[5, 7].Value);
         Assert.Equal("A vs B", sheet.Cells[4, 14].Text);
         Assert.Equal(1.5, sheet.Cells[5, 14].Value);
+    }
+
+    private static ProcessingConfiguration PdConfiguration(string result) => new()
+    {
+        PrimaryDataSource = new ProteomeDiscovererDataSource("2.5"),
+        ProteomicsResultFileName = result,
+        OutputFileName = Path.ChangeExtension(result, ".xlsm"),
+        LayoutFileName = Path.Combine("Resources", "pd.layout.xml"),
+        Samples = new ProteomeDiscovererDataSource("2.5").GetSampleItems(result).ToArray(),
+        ShowPSMs = true,
+    };
+
+    [Fact]
+    public async Task ProteomeDiscovererResultIsExportedWithTheChosenSheets()
+    {
+        var result = ProteomeDiscovererTests.NewResult();
+        var configuration = PdConfiguration(result);
+        var provider = new DataProvider();
+        provider.Add(ProteomeDiscovererTests.ChosenSubsets(result));
+
+        Assert.True(await ProcessorFactory.CreateProcessPipeline(configuration, provider).Execute());
+
+        using var package = new ExcelPackage(new FileInfo(configuration.OutputFileName));
+        var names = package.Workbook.Worksheets.Select(w => w.Name).ToArray();
+        Assert.Equal(new[] { "Proteins", "PSMs" }, names);
+        var proteins = package.Workbook.Worksheets["Proteins"];
+        Assert.Equal("Accession", proteins.Cells[3, 2].Text);
+        Assert.Equal("P1", proteins.Cells[5, 2].Text);
+        Assert.Equal(2, Convert.ToInt32(proteins.Cells[5, 5].Value));
+        Assert.Equal("Treated", package.Workbook.Worksheets["PSMs"].Cells[6, 3].Text);
+    }
+
+    [Fact]
+    public async Task ProteomeDiscovererRunNeedsSubsetsAndACancelledRunWritesNothing()
+    {
+        var result = ProteomeDiscovererTests.NewResult();
+        var configuration = PdConfiguration(result);
+        Assert.ThrowsAny<Exception>(() => ProcessorFactory.CreateProcessPipeline(configuration, new DataProvider()));
+
+        var provider = new DataProvider();
+        provider.Add(ProteomeDiscovererTests.ChosenSubsets(result));
+        configuration.Token = new CancellationToken(true);
+        Assert.False(await ProcessorFactory.CreateProcessPipeline(configuration, provider).Execute());
+        Assert.False(File.Exists(configuration.OutputFileName));
+    }
+
+    [Fact]
+    public async Task SpectronautResultIsExportedAfterTheAnalysisServer()
+    {
+        using var server = new MsReportAnalysisServer.AnalysisServer(MsReportTests.FreePort());
+        server.Start();
+        var (design, configuration) = MsReportTests.WriteSpectronautResult(server.Address);
+        configuration.OutputFileName = Path.ChangeExtension(design, ".xlsm");
+        configuration.LayoutFileName = Path.Combine("Resources", "msreport.layout.xml");
+
+        Assert.True(await ProcessorFactory.CreateProcessPipeline(configuration, new DataProvider()).Execute());
+
+        var sheet = OpenSheet(configuration.OutputFileName, "Proteins");
+        Assert.Equal("P1", sheet.Cells[5, 2].Text);
+        Assert.Equal("Ctrl_1", sheet.Cells[4, 7].Text);
+        Assert.Equal(1024.0, sheet.Cells[5, 7].Value);
     }
 }

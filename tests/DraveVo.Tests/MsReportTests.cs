@@ -70,7 +70,7 @@ public class MsReportTests
         Assert.Single((DataContainer<IDisplayableItemBase>)provider["SampleGroupRatio"]);
     }
 
-    private static (string Design, ProcessingConfiguration Configuration) WriteSpectronautResult(string serverUri)
+    internal static (string Design, ProcessingConfiguration Configuration) WriteSpectronautResult(string serverUri)
     {
         var folder = NewFolder();
         var design = Path.Combine(folder, "x_ConditionSetup.tsv");
@@ -96,7 +96,7 @@ public class MsReportTests
         return (design, configuration);
     }
 
-    private static int FreePort()
+    internal static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
