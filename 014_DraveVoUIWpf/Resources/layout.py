@@ -10,6 +10,12 @@ def value_of_defining_item(ctx):
 def per_item(ctx):
     ctx.BeforeRowValueChanged += value_of_defining_item
 
+def count(ctx):
+    # A column of linked items shows how many there are.
+    def set_count(c):
+        c.Value = c.Value.Count
+    ctx.BeforeRowValueChanged += set_count
+
 def color_scale(ctx):
     # Ratios are colored from MinColorValue over MidColorValue to MaxColorValue.
     from OfficeOpenXml.ConditionalFormatting import eExcelConditionalFormattingValueObjectType as kind

@@ -20,13 +20,6 @@ namespace DraveVo.Tests;
 
 public class MsReportTests
 {
-    private static string NewFolder()
-    {
-        var folder = Path.Combine(Path.GetTempPath(), "dravevo-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        return folder;
-    }
-
     private static async Task Run(DataProvider provider, ProcessingConfiguration configuration, params DraveVoTask[] tasks)
     {
         provider.Add(configuration, null, "configuration");
@@ -37,7 +30,7 @@ public class MsReportTests
     [Fact]
     public async Task MsReportResultIsCheckedAndReadWithValuesPerSample()
     {
-        var folder = NewFolder();
+        var folder = Directory.CreateTempSubdirectory("dravevo").FullName;
         var design = Path.Combine(folder, "x.msreport.design.tsv");
         File.WriteAllText(design, "Sample\tExperiment\tReplicate\tFilename\nA_1\tA\t1\ta1.raw\nA_2\tA\t2\ta2.raw\nB_1\tB\t1\tb1.raw\n");
         File.WriteAllText(Path.Combine(folder, "x.msreport.protein.tsv"),
@@ -72,7 +65,7 @@ public class MsReportTests
 
     internal static (string Design, ProcessingConfiguration Configuration) WriteSpectronautResult(string serverUri)
     {
-        var folder = NewFolder();
+        var folder = Directory.CreateTempSubdirectory("dravevo").FullName;
         var design = Path.Combine(folder, "x_ConditionSetup.tsv");
         File.WriteAllText(design,
             "#\tRun Label\tCondition\tReplicate\tFile Name\tIs Reference\n" +
