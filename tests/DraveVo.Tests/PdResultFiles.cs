@@ -9,7 +9,12 @@ namespace DraveVo.Tests;
 /// </summary>
 internal static class PdResultFiles
 {
-    public const string SubsetFilter = "Proteins where Accession is not P3";
+    /// <summary>
+    /// The subset's filter, in the token form the view file keeps (read by 014's Filters).
+    /// </summary>
+    public const string SubsetFilter = "Filter TargetProtein FilterProperties 1 Filter/DisplayPropertyHint 'Master proteins' 1 NARY_AND 3 " +
+        "not_equal FilterConditionProperties 1 NamedComparableFilterCondition/DisplayPropertyHint Accession property String Accession constant String P3 " +
+        "istrue property Boolean IsMasterProtein isbetween property Double Coverage constant Double 10 constant Double 90";
 
     private static void Execute(string file, string sql)
     {
@@ -54,9 +59,10 @@ INSERT INTO DataTypesColumns VALUES
   (13, 4, 'ProteinGroupID', 'ID', '', '', 0, 0);
 CREATE TABLE DataTypesIDColumns (ColumnID INTEGER, Rank INTEGER); INSERT INTO DataTypesIDColumns VALUES (1, 1), (6, 1), (8, 1), (9, 2), (13, 1);
 CREATE TABLE EnumDataTypes (EnumDataTypeID INTEGER, IsFlagsEnum INTEGER);
-CREATE TABLE EnumDataTypeValues (EnumDataTypeID INTEGER, Value INTEGER, Abbreviation TEXT);
+CREATE TABLE EnumDataTypeValues (EnumDataTypeID INTEGER, Value INTEGER, Abbreviation TEXT, DisplayName TEXT);
 CREATE TABLE DataDistributionMaps (DataDistributionMapID INTEGER, CustomDataTypeID INTEGER);
 CREATE TABLE DataDistributionBoxes (DataDistributionMapID INTEGER, Name TEXT, Position INTEGER);
+CREATE TABLE DataDistributionLevels (DataDistributionMapID INTEGER, Name TEXT, Threshold REAL);
 CREATE TABLE CustomDataTypes (CustomDataTypeID INTEGER, SystemType TEXT);
 CREATE TABLE ConnectedDataTypes (DataTypeID1 INTEGER, DataTypeID2 INTEGER, ConnectedTableName TEXT);
 INSERT INTO ConnectedDataTypes VALUES (2, 3, 'PeptideGroupsPsms'), (1, 3, 'ProteinsPsms'), (4, 1, 'ProteinGroupsProteins');
@@ -79,7 +85,7 @@ INSERT INTO ProteinGroupsProteins VALUES (41, 11), (41, 12);");
         Execute(Path.ChangeExtension(result, ".pdResultView"), $@"
 CREATE TABLE DataTypeSubsets (SubsetID INTEGER, DataTypeID INTEGER); INSERT INTO DataTypeSubsets VALUES (1, 1), (2, 3);
 CREATE TABLE DataTypeSubsetDetails (SubsetID INTEGER, Name TEXT, TableName TEXT, CreationHint TEXT, ItemCount INTEGER);
-INSERT INTO DataTypeSubsetDetails VALUES (1, 'Filtered proteins', 'ProteinsSubset1', '{SubsetFilter}', 2);
+INSERT INTO DataTypeSubsetDetails VALUES (1, 'Filtered proteins', 'ProteinsSubset1', '{Escape(SubsetFilter)}', 2);
 CREATE TABLE ProteinsSubset1 (UniqueSequenceID INTEGER); INSERT INTO ProteinsSubset1 VALUES (11), (12);");
         return result;
     }

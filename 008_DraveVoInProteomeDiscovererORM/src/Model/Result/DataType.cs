@@ -71,6 +71,12 @@ public class EnumDataTypeValue
     [Column] public int EnumDataTypeID { get; set; }
     [Column] public int Value { get; set; }
     [Column] public string Abbreviation { get; set; }
+    [Column] public string DisplayName { get; set; }
+
+    /// <summary>
+    /// The stored number, as the filter texts name it.
+    /// </summary>
+    public int EnumID => Value;
 }
 
 /// <summary>
@@ -87,6 +93,9 @@ public class DataDistributionMap
 
     [Association(ThisKey = nameof(DataDistributionMapID), OtherKey = nameof(DataDistributionBox.DataDistributionMapID))]
     public List<DataDistributionBox> Boxes { get; set; } = new();
+
+    [Association(ThisKey = nameof(DataDistributionMapID), OtherKey = nameof(DataDistributionLevel.DataDistributionMapID))]
+    public List<DataDistributionLevel> Levels { get; set; } = new();
 }
 
 [Table(Name = "DataDistributionBoxes")]
@@ -95,6 +104,17 @@ public class DataDistributionBox
     [Column] public int DataDistributionMapID { get; set; }
     [Column] public string Name { get; set; }
     [Column] public int Position { get; set; }
+}
+
+/// <summary>
+/// A named threshold of a distribution map's values.
+/// </summary>
+[Table(Name = "DataDistributionLevels")]
+public class DataDistributionLevel
+{
+    [Column] public int DataDistributionMapID { get; set; }
+    [Column] public string Name { get; set; }
+    [Column] public double Threshold { get; set; }
 }
 
 [Table(Name = "CustomDataTypes")]
