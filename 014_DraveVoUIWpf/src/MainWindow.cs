@@ -72,6 +72,7 @@ namespace DraveVo.UI.Wpf
         private void OnSelectedDataSourceChanged(object sender, EventArgs e)
         {
             vm.Settings.Processing.SelectedDataSourceName = layoutSelector.DataSource?.Name;
+            parameterEditor.ResultFileFilter = layoutSelector.DataSource?.ResultFileFilter;
         }
 
         private void OnInputFileAssigned(string filename)

@@ -1,34 +1,45 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
-using DraveVo.UI.Model;
+using DraveVo.UI.Wpf.SettingsPersistence;
 using Microsoft.Win32;
 using System.IO;
 
-namespace DraveVo.UI.Controls
+namespace DraveVo.UI.Wpf.Controls
 {
     /// <summary>
-    /// Interactieonderdeel voor ParameterPanel.xaml
+    /// Interactieonderdeel voor ParameterEditor.xaml
     /// </summary>
-    public partial class ParameterPanel : UserControl
+    internal partial class ParameterEditor : UserControl
     {
+        /// <summary>
+        /// Raised with the input file chosen in the dialog or reloaded.
+        /// </summary>
+        public event Action<string> InputFileAssigned;
+
         /// <summary>
         /// Dialogs are kept as fields, so each one reopens in the folder used last time.
         /// </summary>
-        private readonly OpenFileDialog openFileDialog = new OpenFileDialog()
-        {
-            Filter = "pdResult files (*.pdResult)|*.pdResult",
-        };
+        private readonly OpenFileDialog openFileDialog = new OpenFileDialog();
 
         private readonly SaveFileDialog saveFileDialog = new SaveFileDialog()
         {
             Filter = "Excel macro-enabled files (*.xlsm)|*.xlsm",
         };
 
-        public ParameterPanel()
+        public ParameterEditor()
         {
             InitializeComponent();
+        }
 
-            DataContext = new ProcessingSettings();
+        /// <summary>
+        /// The open dialog's filter, that of the selected data source.
+        /// </summary>
+        public string ResultFileFilter { set => openFileDialog.Filter = value; }
+
+        public void InitializeFrom(Settings settings)
+        {
+            DataContext = settings;
         }
 
         private void TextBoxInput_FocusChanged(object sender, RoutedEventArgs e)
@@ -54,7 +65,7 @@ namespace DraveVo.UI.Controls
 
         private void ButtonReload_Click(object sender, RoutedEventArgs e)
         {
-            
+            InputFileAssigned?.Invoke(textBoxInput.Text);
         }
 
         private void ButtonBrowseInput_Click(object sender, RoutedEventArgs e)
@@ -65,7 +76,8 @@ namespace DraveVo.UI.Controls
                 textBoxInput.Text = openFileDialog.FileName;
                 // Choosing an input also proposes an output path: C:\data\run1.pdResult becomes
                 // C:\data\run1.xlsm. It overwrites any output chosen earlier.
-                textBoxOutput.Text = Path.ChangeExtension(textBoxInput.Text, ".xlsm");
+                textBoxOutput.Text = Path.ChangeExtension(textBoxInput.Text, FileExtensions.ExcelMacroEnabledWorkbook);
+                InputFileAssigned?.Invoke(openFileDialog.FileName);
             }
         }
 
