@@ -6,6 +6,8 @@ namespace DraveVo.Core.Processing.Imputation
     public class ImputationStrategyContainer
     {
         public string? Name { get; init; }
+        // Not persisted: saved settings restore the choice by Name (an interface can't be read back).
+        [System.Text.Json.Serialization.JsonIgnore]
         public IImputationStrategy? Strategy { get; init; }
     }
 }

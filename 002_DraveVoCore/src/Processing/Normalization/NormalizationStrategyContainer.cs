@@ -6,6 +6,8 @@ namespace DraveVo.Core.Processing.Normalization
     public class NormalizationStrategyContainer
     {
         public string? Name { get; init; }
+        // Not persisted: saved settings restore the choice by Name (an interface can't be read back).
+        [System.Text.Json.Serialization.JsonIgnore]
         public INormalizationStrategy? Strategy { get; init; }
     }
 }
