@@ -1,7 +1,8 @@
 // Stand-in for the MsReport analysis server, which can't be had here. It answers HEAD with 200 and,
 // to a POST of the zip DraveVo sends (the Spectronaut condition setup and protein report, and
 // inputs.json), computes the MsReport design and protein tables named by OutputFiles and answers
-// them zipped. It does not run limma: DoLimma is read and ignored.
+// them zipped. It does not run limma: DoLimma is read and ignored. A POST to .../ErrorReport is an
+// error report (see ErrorReports).
 using System.Globalization;
 using System.IO.Compression;
 using System.Net;
@@ -24,6 +25,11 @@ public sealed class AnalysisServer : IDisposable
 
     public string Address { get; }
 
+    /// <summary>
+    /// Where the error reports are kept.
+    /// </summary>
+    public string ErrorReportFolder { get; init; } = Path.GetFullPath("error-reports");
+
     public void Start()
     {
         listener.Start();
@@ -39,12 +45,17 @@ public sealed class AnalysisServer : IDisposable
         });
     }
 
-    private static void Answer(HttpListenerContext context)
+    private void Answer(HttpListenerContext context)
     {
         var response = context.Response;
         try
         {
-            if (context.Request.HttpMethod == "POST")
+            if (context.Request.HttpMethod == "POST" && context.Request.Url!.AbsolutePath.EndsWith("/ErrorReport"))
+            {
+                ErrorReports.Save(context.Request, ErrorReportFolder);
+                Write(response, 200, Array.Empty<byte>());
+            }
+            else if (context.Request.HttpMethod == "POST")
             {
                 using var body = new MemoryStream();
                 context.Request.InputStream.CopyTo(body);
