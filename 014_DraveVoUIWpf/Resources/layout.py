@@ -10,6 +10,17 @@ def value_of_defining_item(ctx):
 def per_item(ctx):
     ctx.BeforeRowValueChanged += value_of_defining_item
 
+def per_ratio(ctx):
+    # A ratio column shows the value of the box at its ratio's place: the fold-change accessor's
+    # keys are the distribution's boxes, in the order of the result's ratios.
+    index = list(dataprovider.GetData("QuanRatio")).index(ctx.ColumnDefiningItem)
+    keys = ctx.Accessor.Keys
+    key = keys[index] if index < len(keys) else None
+    def ratio_value(c):
+        values = c.Value
+        c.Value = values[key] if values is not None and key is not None and values.ContainsKey(key) else None
+    ctx.BeforeRowValueChanged += ratio_value
+
 def count(ctx):
     # A column of linked items shows how many there are.
     def set_count(c):

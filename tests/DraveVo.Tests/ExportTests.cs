@@ -78,6 +78,11 @@ public class ExportTests
         Assert.Equal("Accession", proteins.Cells[3, 2].Text);
         Assert.Equal("P1", proteins.Cells[5, 2].Text);
         Assert.Equal(2, Convert.ToInt32(proteins.Cells[5, 5].Value));
+        Assert.Equal("Ratio", proteins.Cells[3, 8].Text);
+        Assert.Equal("(Treated) / (Control)", proteins.Cells[4, 8].Text);
+        Assert.Equal(2.5, proteins.Cells[5, 8].Value);
+        Assert.Equal("(Control) / (Treated)", proteins.Cells[4, 9].Text);
+        Assert.Equal(0.4, proteins.Cells[5, 9].Value);
         Assert.Equal("Treated", package.Workbook.Worksheets["PSMs"].Cells[6, 3].Text);
     }
 

@@ -5,7 +5,8 @@ namespace DraveVo.Tests;
 
 /// <summary>
 /// Writes a small .pdResult and .pdResultView: two samples, three proteins, peptide groups and
-/// PSMs with their connection tables, and one protein filter subset holding P1 and P2.
+/// PSMs with their connection tables, a protein fold change for each of the two ratios, an enum
+/// column (INTEGER) of PSM confidences, and one protein filter subset holding P1 and P2.
 /// </summary>
 internal static class PdResultFiles
 {
@@ -38,6 +39,8 @@ internal static class PdResultFiles
                        "<Sample Key=\"F1\" Name=\"Control\" FileName=\"C:/raw/a.raw\" /><Sample Key=\"F2\" Name=\"Treated\" FileName=\"C:/raw/b.raw\" />" +
                        "</Samples></StudyDefinition><GroupingAndQuantificationExtensionSettings><QuanRatios><QuanRatio>" +
                        "<SampleGroupInNumerator><SampleGroup Key=\"F2\" /></SampleGroupInNumerator><SampleGroupInDenominator><SampleGroup Key=\"F1\" /></SampleGroupInDenominator>" +
+                       "</QuanRatio><QuanRatio><SampleGroupInNumerator><SampleGroup Key=\"F1\" /></SampleGroupInNumerator>" +
+                       "<SampleGroupInDenominator><SampleGroup Key=\"F2\" /></SampleGroupInDenominator>" +
                        "</QuanRatio></QuanRatios></GroupingAndQuantificationExtensionSettings></AnalysisDefinition>";
 
         Execute(result, $@"
@@ -53,27 +56,30 @@ CREATE TABLE DataTypesColumns (ColumnID INTEGER, DataTypeID INTEGER, DBColumnNam
 INSERT INTO DataTypesColumns VALUES
   (1, 1, 'UniqueSequenceID', 'ID', '', '', 0, 0), (2, 1, 'Accession', 'Accession', '', '', 0, 0), (3, 1, 'Description', 'Description', '', '', 0, 0),
   (4, 1, 'Sequence', 'Sequence', '', '', 0, 0), (5, 1, 'FastaTitleLines', 'Fasta Title Lines', '', '', 0, 0),
+  (14, 1, 'AbundanceRatios', 'Abundance Ratio', '', '{ColumnGuids.FoldChanges}', 0, 1),
   (6, 2, 'PeptideGroupID', 'ID', '', '', 0, 0), (7, 2, 'Sequence', 'Sequence', '', '', 0, 0),
   (8, 3, 'WorkflowID', 'Workflow', '', '', 0, 0), (9, 3, 'PeptideID', 'ID', '', '', 0, 0), (10, 3, 'Sequence', 'Sequence', '', '', 0, 0),
-  (11, 3, 'SpectrumFileName', 'Spectrum File', '', '', 0, 0), (12, 3, 'BestSiteProbabilities', 'Best Sites', '', '', 0, 0),
+  (11, 3, 'SpectrumFileName', 'Spectrum File', '', '', 0, 0), (15, 3, 'Confidence', 'Confidence', '', '', 1, 0), (12, 3, 'BestSiteProbabilities', 'Best Sites', '', '', 0, 0),
   (13, 4, 'ProteinGroupID', 'ID', '', '', 0, 0);
 CREATE TABLE DataTypesIDColumns (ColumnID INTEGER, Rank INTEGER); INSERT INTO DataTypesIDColumns VALUES (1, 1), (6, 1), (8, 1), (9, 2), (13, 1);
-CREATE TABLE EnumDataTypes (EnumDataTypeID INTEGER, IsFlagsEnum INTEGER);
+CREATE TABLE EnumDataTypes (EnumDataTypeID INTEGER, IsFlagsEnum INTEGER); INSERT INTO EnumDataTypes VALUES (1, 0);
 CREATE TABLE EnumDataTypeValues (EnumDataTypeID INTEGER, Value INTEGER, Abbreviation TEXT, DisplayName TEXT);
-CREATE TABLE DataDistributionMaps (DataDistributionMapID INTEGER, CustomDataTypeID INTEGER);
+INSERT INTO EnumDataTypeValues VALUES (1, 1, 'Low', 'Low'), (1, 3, 'High', 'High');
+CREATE TABLE DataDistributionMaps (DataDistributionMapID INTEGER, CustomDataTypeID INTEGER); INSERT INTO DataDistributionMaps VALUES (1, 1);
 CREATE TABLE DataDistributionBoxes (DataDistributionMapID INTEGER, Name TEXT, Position INTEGER);
+INSERT INTO DataDistributionBoxes VALUES (1, 'F2/F1', 1), (1, 'F1/F2', 2);
 CREATE TABLE DataDistributionLevels (DataDistributionMapID INTEGER, Name TEXT, Threshold REAL);
-CREATE TABLE CustomDataTypes (CustomDataTypeID INTEGER, SystemType TEXT);
+CREATE TABLE CustomDataTypes (CustomDataTypeID INTEGER, SystemType TEXT); INSERT INTO CustomDataTypes VALUES (1, 'System.Double');
 CREATE TABLE ConnectedDataTypes (DataTypeID1 INTEGER, DataTypeID2 INTEGER, ConnectedTableName TEXT);
 INSERT INTO ConnectedDataTypes VALUES (2, 3, 'PeptideGroupsPsms'), (1, 3, 'ProteinsPsms'), (4, 1, 'ProteinGroupsProteins');
-CREATE TABLE Proteins (UniqueSequenceID INTEGER, Accession TEXT, Description TEXT, Sequence TEXT, FastaTitleLines TEXT);
-INSERT INTO Proteins VALUES (11, 'P1', 'RecName: Full=First protein;', 'MPEPTIDECKAPEPTIDECK', '>P1 source=""uniprot,https://uniprot.example/P1""'),
-  (12, 'P2', 'Second', 'MSAMPLERCK', '>P2'), (13, 'P3', 'Third', 'MOTHERK', '>P3');
+CREATE TABLE Proteins (UniqueSequenceID INTEGER, Accession TEXT, Description TEXT, Sequence TEXT, FastaTitleLines TEXT, AbundanceRatios BLOB);
+INSERT INTO Proteins VALUES (11, 'P1', 'RecName: Full=First protein;', 'MPEPTIDECKAPEPTIDECK', '>P1 source=""uniprot,https://uniprot.example/P1""',
+  X'00000000000004409a9999999999d93f'), (12, 'P2', 'Second', 'MSAMPLERCK', '>P2', NULL), (13, 'P3', 'Third', 'MOTHERK', '>P3', NULL);
 CREATE TABLE PeptideGroups (PeptideGroupID INTEGER, Sequence TEXT);
 INSERT INTO PeptideGroups VALUES (21, 'PEPTIDECK'), (22, 'SAMPLERCK'), (23, 'OTHERK');
-CREATE TABLE Psms (WorkflowID INTEGER, PeptideID INTEGER, Sequence TEXT, SpectrumFileName TEXT, BestSiteProbabilities TEXT);
-INSERT INTO Psms VALUES (1, 31, 'PEPTIDECK', 'a.raw', 'T4(Phospho): 99.2; C8(Carbamidomethyl): 100'), (1, 32, 'PEPTIDECK', 'b.raw', ''),
-  (1, 33, 'SAMPLERCK', 'b.raw', 'S1(Phospho): 40'), (1, 34, 'SAMPLERCK', 'c.raw', ''), (1, 35, 'OTHERK', 'a.raw', '');
+CREATE TABLE Psms (WorkflowID INTEGER, PeptideID INTEGER, Sequence TEXT, SpectrumFileName TEXT, BestSiteProbabilities TEXT, Confidence INTEGER);
+INSERT INTO Psms VALUES (1, 31, 'PEPTIDECK', 'a.raw', 'T4(Phospho): 99.2; C8(Carbamidomethyl): 100', 3), (1, 32, 'PEPTIDECK', 'b.raw', '', 3),
+  (1, 33, 'SAMPLERCK', 'b.raw', 'S1(Phospho): 40', 1), (1, 34, 'SAMPLERCK', 'c.raw', '', 3), (1, 35, 'OTHERK', 'a.raw', '', 3);
 CREATE TABLE PeptideGroupsPsms (PeptideGroupsPeptideGroupID INTEGER, PsmsWorkflowID INTEGER, PsmsPeptideID INTEGER);
 INSERT INTO PeptideGroupsPsms VALUES (21, 1, 31), (21, 1, 32), (22, 1, 33), (22, 1, 34), (23, 1, 35);
 CREATE TABLE ProteinsPsms (ProteinsUniqueSequenceID INTEGER, PsmsWorkflowID INTEGER, PsmsPeptideID INTEGER);

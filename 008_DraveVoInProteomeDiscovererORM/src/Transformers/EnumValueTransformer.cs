@@ -26,9 +26,7 @@ public class EnumValueTransformer : ValueTransformer
       if (Accessor.ReturnType.IsEnum)
          return value;
 
-      // The unboxing cast only accepts a boxed int, so a long value from the database would throw
-      // here.
-      var integer = (int)value;
+      var integer = Convert.ToInt32(value);
       var abbreviations = enumDataType.Values
          .Where(v => HasFlag(v.Value, integer))
          .Select(v => v.Abbreviation);
