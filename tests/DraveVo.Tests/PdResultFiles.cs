@@ -6,7 +6,8 @@ namespace DraveVo.Tests;
 /// <summary>
 /// Writes a small .pdResult and .pdResultView: two samples, three proteins, peptide groups and
 /// PSMs with their connection tables, a protein fold change for each of the two ratios, an enum
-/// column (INTEGER) of PSM confidences, and one protein filter subset holding P1 and P2.
+/// column (INTEGER) of PSM confidences, a protein filter subset holding P1 and P2 and a PSM subset
+/// leaving out the PSM of c.raw (no sample's file).
 /// </summary>
 internal static class PdResultFiles
 {
@@ -91,8 +92,9 @@ INSERT INTO ProteinGroupsProteins VALUES (41, 11), (41, 12);");
         Execute(Path.ChangeExtension(result, ".pdResultView"), $@"
 CREATE TABLE DataTypeSubsets (SubsetID INTEGER, DataTypeID INTEGER); INSERT INTO DataTypeSubsets VALUES (1, 1), (2, 3);
 CREATE TABLE DataTypeSubsetDetails (SubsetID INTEGER, Name TEXT, TableName TEXT, CreationHint TEXT, ItemCount INTEGER);
-INSERT INTO DataTypeSubsetDetails VALUES (1, 'Filtered proteins', 'ProteinsSubset1', '{Escape(SubsetFilter)}', 2);
-CREATE TABLE ProteinsSubset1 (UniqueSequenceID INTEGER); INSERT INTO ProteinsSubset1 VALUES (11), (12);");
+INSERT INTO DataTypeSubsetDetails VALUES (1, 'Filtered proteins', 'ProteinsSubset1', '{Escape(SubsetFilter)}', 2), (2, 'Sample PSMs', 'PsmsSubset2', '', 4);
+CREATE TABLE ProteinsSubset1 (UniqueSequenceID INTEGER); INSERT INTO ProteinsSubset1 VALUES (11), (12);
+CREATE TABLE PsmsSubset2 (WorkflowID INTEGER, PeptideID INTEGER); INSERT INTO PsmsSubset2 VALUES (1, 31), (1, 32), (1, 33), (1, 35);");
         return result;
     }
 }
