@@ -2,12 +2,17 @@ using System.Xml.Serialization;
 
 namespace DraveVo.In.ProteomeDiscoverer.ORM.Model.Workflows;
 
+/// <summary>
+/// The two workflows of a result. The analysis summary names them by what they hold: the analysis
+/// workflow (the search node) is the processing workflow, the quantification workflow (the peptide
+/// validator) the consensus workflow.
+/// </summary>
 public enum WorkflowType
 {
     Processing,
     Consensus,
-    Analysis,
-    Quantification
+    Analysis = Processing,
+    Quantification = Consensus
 }
 
 /// <summary>
