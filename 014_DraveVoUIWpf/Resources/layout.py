@@ -1,11 +1,13 @@
 # Shared by the layouts: the run's options and the helpers that columns call.
 config = dataprovider.GetData("configuration")
 
+def value_under(values, key):
+    # The value a map holds under key, None when it holds none.
+    return values[key] if values is not None and values.ContainsKey(key) else None
+
 def value_of_defining_item(ctx):
     # A per-sample or per-group column shows the value stored under its sample's or group's key.
-    values = ctx.Value
-    key = ctx.ColumnDefiningItem.Key
-    ctx.Value = values[key] if values is not None and values.ContainsKey(key) else None
+    ctx.Value = value_under(ctx.Value, ctx.ColumnDefiningItem.Key)
 
 def per_item(ctx):
     ctx.BeforeRowValueChanged += value_of_defining_item
@@ -17,8 +19,7 @@ def per_ratio(ctx):
     keys = ctx.Accessor.Keys
     key = keys[index] if index < len(keys) else None
     def ratio_value(c):
-        values = c.Value
-        c.Value = values[key] if values is not None and key is not None and values.ContainsKey(key) else None
+        c.Value = value_under(c.Value, key) if key is not None else None
     ctx.BeforeRowValueChanged += ratio_value
 
 def count(ctx):

@@ -28,7 +28,7 @@ public sealed class AnalysisServer : IDisposable
     /// <summary>
     /// Where the error reports are kept.
     /// </summary>
-    public string ErrorReportFolder { get; init; } = Path.GetFullPath("error-reports");
+    public string ErrorReportFolder { get; set; } = Path.GetFullPath("error-reports");
 
     public void Start()
     {

@@ -4,7 +4,9 @@
 using MsReportAnalysisServer;
 
 var port = args.Length > 0 ? int.Parse(args[0]) : 5055;
-using var server = new AnalysisServer(port) { ErrorReportFolder = Path.GetFullPath(args.Length > 1 ? args[1] : "error-reports") };
+using var server = new AnalysisServer(port);
+if (args.Length > 1)
+    server.ErrorReportFolder = Path.GetFullPath(args[1]);
 server.Start();
 Console.WriteLine($"MsReport analysis server stand-in listening on {server.Address}");
 Console.WriteLine($"Error reports ({server.Address}proteomics/api/ErrorReport) are kept in {server.ErrorReportFolder}");
