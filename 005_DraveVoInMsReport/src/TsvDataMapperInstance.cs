@@ -11,10 +11,9 @@ namespace DraveVo.In.MsReport;
 internal class TsvDataMapperInstance
 {
     /// <summary>
-    /// Keyed by the hash of the tab-joined entity keys, so two different key lists with equal
-    /// hashes would share a cached locator.
+    /// Keyed by the tab-joined entity keys.
     /// </summary>
-    private readonly Dictionary<int, TsvColumnLocator> locatorCache = new();
+    private readonly Dictionary<string, TsvColumnLocator> locatorCache = new();
 
     public TsvDataMapperInstance(DataAccessor accessor, ITsvToEntityMapperDefinition? tsvToEntityMapperDefinition = null, HashSet<TsvColumnLocator>? tsvColumnLocators = null, Dictionary<TsvColumnLocator, IDisplayableItemBase>? locatorToEntityMapping = null)
     {
@@ -98,8 +97,7 @@ internal class TsvDataMapperInstance
             return sourceValue;
         }
 
-        // The exception object is returned as the value rather than thrown.
-        return new NotImplementedException();
+        throw new NotImplementedException();
     }
 
     public TsvColumnLocator? GetMatchingLocator(IItemWithStringKey entityItem)
@@ -127,7 +125,7 @@ internal class TsvDataMapperInstance
 
         // Order matters: the same entities in a different order give a different key and a
         // different column.
-        var key = string.Join("\t", entityItems.Select(x => x.Key)).GetHashCode();
+        var key = string.Join("\t", entityItems.Select(x => x.Key));
         if (!locatorCache.ContainsKey(key))
         {
             var result = DefineMatchingLocator(entityItems);

@@ -76,15 +76,15 @@ namespace DraveVo.In.ProteomeDiscoverer
             }
 
             var dir = Path.GetDirectoryName(filename);
-            var filesInFolder = Directory.GetFiles(dir);
+            var filesInFolder = Directory.Exists(dir) ? Directory.GetFiles(dir) : Array.Empty<string>();
 
             List<string> reqExt = new List<string> { ".pdResult", ".pdResultView" };
             foreach (var reqFileExtension in reqExt)
             {
 
-                // Any file in the folder with this ending passes, even one with a different root
-                // name. The match is case-sensitive.
-                if (!filesInFolder.Any(x => x.EndsWith(reqFileExtension)))
+                // Only the file with the selected file's root name passes. The match is
+                // case-sensitive.
+                if (!filesInFolder.Any(x => Path.GetFileName(x) == Path.GetFileNameWithoutExtension(filename) + reqFileExtension))
                 {
                     info = false;
                     messages.Add("Cannot find a " + reqFileExtension + " file in " + dir);

@@ -51,7 +51,7 @@ public class ResultContext : SQLiteContext
       using (var command = CreateCommand($"SELECT WorkflowXML FROM Workflows"))
       {
          var workflows = new List<Workflow>();
-         var reader = command.ExecuteReader();
+         using var reader = command.ExecuteReader();
          while (reader.Read())
          {
             var workflow = Deserialize.FromText<Workflow>(reader.GetString(0));
@@ -72,7 +72,7 @@ public class ResultContext : SQLiteContext
          var stopwatch = Stopwatch.StartNew();
          Logger.Debug($"Connecting '{container1.Name}' to '{container2.Name}'...");
 
-         var reader = ReadTable(connectionName);
+         using var reader = ReadTable(connectionName);
          var mapper1 = new CompositeKeyMapper<T1>(reader, container1);
          var mapper2 = new CompositeKeyMapper<T2>(reader, container2);
 
@@ -128,7 +128,7 @@ public class ResultContext : SQLiteContext
       var container = new EntityDataContainer<T>(entityDataType, entityName);
       // A subset detail table is natural-joined in, so its columns must share names with the key
       // columns of the entity table.
-      var reader = ReadTable(entityDataType.TableName, detail?.TableName);
+      using var reader = ReadTable(entityDataType.TableName, detail?.TableName);
 
       this.RegisterProperties(container, reader, requiredPropertyNames, out var transformerMap);
       this.RegisterItems(container, reader, transformerMap, requiredPropertyNames);

@@ -36,7 +36,9 @@ public class SQLiteContext : DataContext
       foreach (var nj in naturalJoins.Where(n => !string.IsNullOrWhiteSpace(n)))
          commandText.Append($" NATURAL JOIN {nj}");
 
-      var command = CreateCommand(commandText.ToString());
+      // Disposing the command while its reader is open leaves the command to the reader, which
+      // disposes it when it is closed.
+      using var command = CreateCommand(commandText.ToString());
       return command.ExecuteReader();
    }
 

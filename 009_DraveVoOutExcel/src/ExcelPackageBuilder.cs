@@ -31,6 +31,10 @@ public class ExcelPackageBuilder
     {
         log.Info("Preprocessing excel sheet layout...");
         Layout layout = LayoutFactory.CreateFromFile(provider, engine, layoutPath, cancellationToken);
+        if (layout == null)
+        {
+            return null;
+        }
 
         var newPackage = new ExcelPackage();
         ExcelWorkbook workbook = newPackage.Workbook;
@@ -38,14 +42,23 @@ public class ExcelPackageBuilder
         workbook.CreateVBAProject();
 
         log.Info("Writing excel sheets...");
-        foreach (Sheet sheet in layout.Sheets)
+        try
         {
-            if (cancellationToken.IsCancellationRequested)
+            foreach (Sheet sheet in layout.Sheets)
             {
-                return null;
-            }
+                if (cancellationToken.IsCancellationRequested)
+                {
+                    newPackage.Dispose();
+                    return null;
+                }
 
-            TryBuildAndAddNewWorksheetFromSheet(workbook, sheet);
+                TryBuildAndAddNewWorksheetFromSheet(workbook, sheet);
+            }
+        }
+        catch
+        {
+            newPackage.Dispose();
+            throw;
         }
 
         return newPackage;

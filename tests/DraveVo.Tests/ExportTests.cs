@@ -4,6 +4,7 @@ using DraveVo.Core.Model;
 using DraveVo.In.MsReport;
 using DraveVo.In.ProteomeDiscoverer;
 using DraveVo.In.ProteomeDiscoverer.Model;
+using DraveVo.Out.Excel;
 using DraveVo.Processor;
 using OfficeOpenXml;
 using Xunit;
@@ -97,6 +98,7 @@ public class ExportTests
         provider.Add(ProteomeDiscovererTests.ChosenSubsets(result));
         configuration.Token = new CancellationToken(true);
         Assert.False(await ProcessorFactory.CreateProcessPipeline(configuration, provider).Execute());
+        Assert.Null(new ExcelPackageBuilder(provider).Build(configuration.LayoutFileName, configuration.Token));
         Assert.False(File.Exists(configuration.OutputFileName));
     }
 

@@ -34,6 +34,8 @@ public class FoundationTests
         provider.GetExistingContainerOrCreateAndAddNew<int>("numbers").Items.Add(2);
 
         Assert.Equal(new[] { 1, 2 }, provider.GetContainer<int>().Items);
+        // Enumerated as the untyped container the provider hands out, value types included.
+        Assert.Equal(new object[] { 1, 2 }, (IEnumerable<object>)provider.GetContainer<int>());
     }
 
     [Fact]

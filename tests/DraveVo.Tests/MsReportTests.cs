@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using DraveVo.Core.Configuration;
@@ -107,6 +108,7 @@ public class MsReportTests
         var source = (SpectronautDataSource)configuration.PrimaryDataSource;
         Assert.True(source.CheckIfCanImport(design).Item1);
         Assert.Equal(new[] { "r1", "r2", "r3" }, source.GetSampleItems(design).Select(s => s.Key));
+        Assert.Equal("(Drug) / (Ctrl)", configuration.TargetRatios[0].DisplayName);
 
         var provider = new DataProvider();
         await Run(provider, configuration,
@@ -163,6 +165,17 @@ public class MsReportTests
         var protein = new Protein();
         mapper.TransformAndAssignToInstance(new Dictionary<string, object> { ["S1"] = 3.0 }, protein);
         Assert.Equal(8.0, ((Dictionary<string, object>)container.GetAccessor("Area").GetValue(protein))["S1"]);
+        // The base is read with a decimal point whatever the culture.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(2.25, new TransformExponential("1.5").Transform(2.0));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
 
         var mapping = FeatureToTsvColumnMapper.FromTsv(
             "h1\th2\th3\th4\th5\th6\th7\th8\th9\th10\th11\n" +

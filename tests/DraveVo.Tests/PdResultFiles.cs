@@ -4,9 +4,10 @@ using DraveVo.In.ProteomeDiscoverer.Constants;
 namespace DraveVo.Tests;
 
 /// <summary>
-/// Writes a small .pdResult and .pdResultView: two samples, three proteins, peptide groups and
-/// PSMs with their connection tables, a protein fold change for each of the two ratios, an enum
-/// column (INTEGER) of PSM confidences, a protein filter subset holding P1 and P2 and a PSM subset
+/// Writes a small .pdResult and .pdResultView: two samples, three proteins (P2 with several
+/// descriptions), peptide groups and PSMs with their connection tables, a protein fold change for
+/// each of the two ratios, a protein map of FASTA databases, an enum column (INTEGER) of PSM
+/// confidences, a protein filter subset holding P1 and P2 and a PSM subset
 /// leaving out the PSM of c.raw (no sample's file).
 /// </summary>
 internal static class PdResultFiles
@@ -58,6 +59,7 @@ INSERT INTO DataTypesColumns VALUES
   (1, 1, 'UniqueSequenceID', 'ID', '', '', 0, 0), (2, 1, 'Accession', 'Accession', '', '', 0, 0), (3, 1, 'Description', 'Description', '', '', 0, 0),
   (4, 1, 'Sequence', 'Sequence', '', '', 0, 0), (5, 1, 'FastaTitleLines', 'Fasta Title Lines', '', '', 0, 0),
   (14, 1, 'AbundanceRatios', 'Abundance Ratio', '', '{ColumnGuids.FoldChanges}', 0, 1),
+  (16, 1, 'FastaDatabases', 'FASTA Databases', 'ResultItemDataPurpose/ProteinFastaDatabaseMap', '', 0, 2),
   (6, 2, 'PeptideGroupID', 'ID', '', '', 0, 0), (7, 2, 'Sequence', 'Sequence', '', '', 0, 0),
   (8, 3, 'WorkflowID', 'Workflow', '', '', 0, 0), (9, 3, 'PeptideID', 'ID', '', '', 0, 0), (10, 3, 'Sequence', 'Sequence', '', '', 0, 0),
   (11, 3, 'SpectrumFileName', 'Spectrum File', '', '', 0, 0), (15, 3, 'Confidence', 'Confidence', '', '', 1, 0), (12, 3, 'BestSiteProbabilities', 'Best Sites', '', '', 0, 0),
@@ -66,16 +68,18 @@ CREATE TABLE DataTypesIDColumns (ColumnID INTEGER, Rank INTEGER); INSERT INTO Da
 CREATE TABLE EnumDataTypes (EnumDataTypeID INTEGER, IsFlagsEnum INTEGER); INSERT INTO EnumDataTypes VALUES (1, 0);
 CREATE TABLE EnumDataTypeValues (EnumDataTypeID INTEGER, Value INTEGER, Abbreviation TEXT, DisplayName TEXT);
 INSERT INTO EnumDataTypeValues VALUES (1, 1, 'Low', 'Low'), (1, 3, 'High', 'High');
-CREATE TABLE DataDistributionMaps (DataDistributionMapID INTEGER, CustomDataTypeID INTEGER); INSERT INTO DataDistributionMaps VALUES (1, 1);
+CREATE TABLE DataDistributionMaps (DataDistributionMapID INTEGER, CustomDataTypeID INTEGER); INSERT INTO DataDistributionMaps VALUES (1, 1), (2, 2);
 CREATE TABLE DataDistributionBoxes (DataDistributionMapID INTEGER, Name TEXT, Position INTEGER);
-INSERT INTO DataDistributionBoxes VALUES (1, 'F2/F1', 1), (1, 'F1/F2', 2);
+INSERT INTO DataDistributionBoxes VALUES (1, 'F2/F1', 1), (1, 'F1/F2', 2), (2, 'human', 1), (2, 'contaminants', 2);
 CREATE TABLE DataDistributionLevels (DataDistributionMapID INTEGER, Name TEXT, Threshold REAL);
-CREATE TABLE CustomDataTypes (CustomDataTypeID INTEGER, SystemType TEXT); INSERT INTO CustomDataTypes VALUES (1, 'System.Double');
+CREATE TABLE CustomDataTypes (CustomDataTypeID INTEGER, SystemType TEXT); INSERT INTO CustomDataTypes VALUES (1, 'System.Double'), (2, 'System.Boolean');
 CREATE TABLE ConnectedDataTypes (DataTypeID1 INTEGER, DataTypeID2 INTEGER, ConnectedTableName TEXT);
 INSERT INTO ConnectedDataTypes VALUES (2, 3, 'PeptideGroupsPsms'), (1, 3, 'ProteinsPsms'), (4, 1, 'ProteinGroupsProteins');
-CREATE TABLE Proteins (UniqueSequenceID INTEGER, Accession TEXT, Description TEXT, Sequence TEXT, FastaTitleLines TEXT, AbundanceRatios BLOB);
+CREATE TABLE Proteins (UniqueSequenceID INTEGER, Accession TEXT, Description TEXT, Sequence TEXT, FastaTitleLines TEXT, AbundanceRatios BLOB, FastaDatabases BLOB);
 INSERT INTO Proteins VALUES (11, 'P1', 'RecName: Full=First protein;', 'MPEPTIDECKAPEPTIDECK', '>P1 source=""uniprot,https://uniprot.example/P1""',
-  X'00000000000004409a9999999999d93f'), (12, 'P2', 'Second', 'MSAMPLERCK', '>P2', NULL), (13, 'P3', 'Third', 'MOTHERK', '>P3', NULL);
+  X'00000000000004409a9999999999d93f', NULL),
+  (12, 'P2', 'RecName: Full=Second A;' || char(10) || 'RecName: Full=Second B;' || char(10) || 'x name=Alias;', 'MSAMPLERCK', '>P2', NULL, NULL),
+  (13, 'P3', 'Third', 'MOTHERK', '>P3', NULL, NULL);
 CREATE TABLE PeptideGroups (PeptideGroupID INTEGER, Sequence TEXT);
 INSERT INTO PeptideGroups VALUES (21, 'PEPTIDECK'), (22, 'SAMPLERCK'), (23, 'OTHERK');
 CREATE TABLE Psms (WorkflowID INTEGER, PeptideID INTEGER, Sequence TEXT, SpectrumFileName TEXT, BestSiteProbabilities TEXT, Confidence INTEGER);

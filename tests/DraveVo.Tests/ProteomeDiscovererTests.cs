@@ -1,7 +1,9 @@
 using DraveVo.Core.AminoAcids;
 using DraveVo.Core.Configuration;
+using DraveVo.Core.Constants;
 using DraveVo.Core.Model.Proteomics;
 using DraveVo.Core.Tasks;
+using DraveVo.Data.Containers;
 using DraveVo.Data.Providers;
 using DraveVo.In.ProteomeDiscoverer;
 using DraveVo.In.ProteomeDiscoverer.Constants;
@@ -55,6 +57,11 @@ public class ProteomeDiscovererTests
         var (ok, reasons) = source.CheckIfCanImport(lonely);
         Assert.False(ok);
         Assert.Contains(reasons, r => r.StartsWith("Cannot find a .pdResultView file"));
+        // Another run's view file is not this result's; a missing folder or a bare name fails too.
+        File.Copy(Path.ChangeExtension(result, ".pdResultView"), Path.ChangeExtension(lonely, ".other.pdResultView"));
+        Assert.False(source.CheckIfCanImport(lonely).Item1);
+        Assert.False(source.CheckIfCanImport(Path.Combine(lonely, "missing", "x.pdResult")).Item1);
+        Assert.False(source.CheckIfCanImport("x.pdResult").Item1);
 
         var provider = await ReadAndProcess(result);
 
@@ -62,6 +69,8 @@ public class ProteomeDiscovererTests
         Assert.Equal(new[] { "P1", "P2" }, proteins.Select(p => p.Accession).OrderBy(a => a));
         var p1 = proteins.Single(p => p.Accession == "P1");
         Assert.Equal("First protein", p1.Description);
+        Assert.Equal("Second A<|>Second B<|>Alias", proteins.Single(p => p.Accession == "P2").Description);
+        Assert.Equal(new[] { "human", "contaminants" }, ((DataContainer<string>)provider[StandardNames.Accessor_Marker]).Items);
         Assert.Equal("P2", p1.ProteinGroupAccessions);
         Assert.Equal("https://uniprot.example/P1", p1.HyperLinkMap["uniprot"]);
         var peptide = Assert.Single(p1.Peptides);

@@ -9,7 +9,7 @@ namespace DraveVo.Core.Model
         {
         }
         
-        public DisplayableSampleGroupRatioDefinitionItem(IDisplayableSampleGroupItem numerator, IDisplayableSampleGroupItem denominator) : base(numerator, denominator, string.Empty)
+        public DisplayableSampleGroupRatioDefinitionItem(IDisplayableSampleGroupItem numerator, IDisplayableSampleGroupItem denominator) : base(numerator, denominator, null)
         {
         }
     }

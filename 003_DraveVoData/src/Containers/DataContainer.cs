@@ -66,7 +66,7 @@ namespace DraveVo.Data.Containers
                     return null;
                 }
 
-                accessor = new MemberAccessor(name, getter.ReturnType, getter, setter);
+                accessor = new MemberAccessor(name, (actual as PropertyInfo)?.PropertyType ?? getter.ReturnType, getter, setter);
                 accessorMap.Add(name, accessor);
             }
 
@@ -116,7 +116,7 @@ namespace DraveVo.Data.Containers
         public DataAccessor GetRegisteredAccessorOrDefault(string name) => GetAccessor(name);
 
         // enumerators
-        IEnumerator<object> IEnumerable<object>.GetEnumerator() => GetEnumerator() as System.Collections.Generic.IEnumerator<object>;
+        IEnumerator<object> IEnumerable<object>.GetEnumerator() => Items.Cast<object>().GetEnumerator();
         public System.Collections.IEnumerator GetEnumerator() => Items.GetEnumerator();
     }
 }

@@ -7,9 +7,9 @@ internal class TransformExponential : ValueTransformer<double, double>
     /// </summary>
     public override double Transform(double sourceValue)
     {
-        // The base is parsed on every call with the current culture and throws if the text is not
-        // a number.
-        return Math.Pow(double.Parse(ParamsString), sourceValue);
+        // The base is parsed on every call, with a point as decimal separator whatever the culture,
+        // and throws if the text is not a number.
+        return Math.Pow(double.Parse(ParamsString, System.Globalization.CultureInfo.InvariantCulture), sourceValue);
     }
 
     public TransformExponential(string paramsString) : base(paramsString)

@@ -39,9 +39,10 @@ internal class ProteinDescriptionProcessor : ContainerProcessor<Protein>
             // effect after the first.
             item.Accession = item.Accession.Replace("\n", FormattingParameters.ProteinGroupAccessionSeparator);
 
-            var descriptions = item.Description!.Split('\n');
+            // Later passes split the descriptions joined by the pass before.
+            var descriptions = item.Description!.Split(new[] { "\n", "<|>" }, StringSplitOptions.None);
 
-            // Only the first matching line is rewritten per pattern.
+            // Every matching line is rewritten.
             for (int i = 0, l = descriptions.Length; i < l; i++)
             {
                 var match = parser.Match(descriptions[i]);
@@ -49,12 +50,9 @@ internal class ProteinDescriptionProcessor : ContainerProcessor<Protein>
                 if (match.Success)
                 {
                     descriptions[i] = match.Groups[1].Value;
-                    break;
                 }
             }
 
-            // After the first pass descriptions contain no newlines, so the second pattern sees a
-            // single joined string.
             item.Description = string.Join("<|>", descriptions.Select(d => d.Trim()));
         }
     }

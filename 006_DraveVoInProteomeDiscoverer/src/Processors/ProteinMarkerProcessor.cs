@@ -41,7 +41,7 @@ public class ProteinMarkerProcessor : ContainerProcessor<Protein>
         {
             // With no per-database columns, an existing map column is used instead, and its keys
             // become the marker names.
-            markerMapAccessor = Container.Accessors.FirstOrDefault(a => a.Semantics.Contains("ResultItemdDataPurpose/ProteinFastaDabaseMap"));
+            markerMapAccessor = Container.Accessors.FirstOrDefault(a => a.Semantics.Contains("ResultItemDataPurpose/ProteinFastaDatabaseMap"));
             keyValues = markerMapAccessor?.Keys?.ToArray() ?? [];
 
             if (markerMapAccessor != null)

@@ -120,11 +120,11 @@ namespace DraveVo.In.ProteomeDiscoverer.Tasks
 			if (quantification is not null)
             {
 				builder.Append($"Protein areas have been quantified using {quantification.FriendlyName}");
-				// Only IMP-apQuant gets a citation, and that branch ends the line early, so the
-				// following peptide sentence and final period start on a new line.
+				// Only IMP-apQuant gets a citation; the peptide clause and final period follow on the
+				// same line.
 				if (quantification.FriendlyName == "IMP-apQuant")
                 {
-					builder.AppendLine(" (Doblmann J. et. al, J Proteome Res 2019, 18(1):535-41)");
+					builder.Append(" (Doblmann J. et. al, J Proteome Res 2019, 18(1):535-41)");
                 }
 
 				// The "Peptides to Use" value joins its choices with "+", which is turned into
@@ -215,12 +215,12 @@ namespace DraveVo.In.ProteomeDiscoverer.Tasks
 			// Names without a matching server record are dropped, so the listing only contains
 			// databases with known sequence and residue counts.
 			var fastas = databases.Select(v => fastaFiles.FirstOrDefault(f => f.VirtualFileName == v)).Where(v => v != null).ToList();
-			if (fastas.Count < 2)
+			if (fastas.Count < 1)
 			{
 				throw new Exception("No matching fastas in the database");
 			}
 
-			var f0 = Path.GetFileNameWithoutExtension(fastaFiles[1].VirtualFileName);
+			var f0 = Path.GetFileNameWithoutExtension(fastaFiles[0].VirtualFileName);
 
 			if (fastas.Any())
 			{
@@ -445,10 +445,12 @@ namespace DraveVo.In.ProteomeDiscoverer.Tasks
 			return default;
 		}
 
-		private string GetInstallationPath(string version) => Registry.LocalMachine
-			.OpenSubKey(@"SOFTWARE\Thermo Scientific\Proteome Discoverer")
-			.OpenSubKey(version)
-			.GetValue("") as string;
+		private string GetInstallationPath(string version)
+		{
+			using var proteomeDiscoverer = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Thermo Scientific\Proteome Discoverer");
+			using var installation = proteomeDiscoverer.OpenSubKey(version);
+			return installation.GetValue("") as string;
+		}
 
 		/// <summary>
 		/// The summary text builds up across the helper methods, so they must run in the order

@@ -9,7 +9,7 @@ internal class TransformLogarithm : ValueTransformer<double, double>
     {
     }
 
-    public override double Transform(double sourceValue) => Math.Log(sourceValue, double.Parse(ParamsString));
+    public override double Transform(double sourceValue) => Math.Log(sourceValue, double.Parse(ParamsString, System.Globalization.CultureInfo.InvariantCulture));
 
     public override object Transform(object sourceValue) => Transform((double)sourceValue);
 }
