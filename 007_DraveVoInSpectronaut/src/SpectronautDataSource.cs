@@ -105,13 +105,13 @@ public class SpectronautDataSource : ProteomicsDataSource
             else
             {
                 var dir   = Path.GetDirectoryName(filename);
-                // Every definition must have a match somewhere in the folder; the protein file is
-                // not required to share the design file's prefix here.
-                var files = Directory.GetFiles(dir);
+                // Every definition must have a match in the folder that shares the design file's
+                // prefix.
+                var files = Directory.Exists(dir) ? Directory.GetFiles(dir) : Array.Empty<string>();
 
                 var allDefs = new List<SourceFileDefinition> { designFileDefinition, proteinFileDefinition, };
                 foreach (var def in allDefs)
-                    if (!files.Any(def.IsFileNameValid))
+                    if (!files.Any(f => def.IsFileNameValid(f) && GetResultSpecificPartOfTheName(f, def) == baseOfTheName))
                     {
                         retVal = false;
                         messages.Add(

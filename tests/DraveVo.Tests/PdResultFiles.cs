@@ -17,7 +17,7 @@ internal static class PdResultFiles
     /// </summary>
     public const string SubsetFilter = "Filter TargetProtein FilterProperties 1 Filter/DisplayPropertyHint 'Master proteins' 1 NARY_AND 3 " +
         "not_equal FilterConditionProperties 1 NamedComparableFilterCondition/DisplayPropertyHint Accession property String Accession constant String P3 " +
-        "istrue property Boolean IsMasterProtein isbetween property Double Coverage constant Double 10 constant Double 90";
+        "istrue FilterConditionProperties 1 NamedComparableFilterCondition/DisplayPropertyHint 'Master protein' property Boolean IsMasterProtein isbetween property Double Coverage constant Double 10 constant Double 90";
 
     private static void Execute(string file, string sql)
     {

@@ -25,13 +25,13 @@ public class WpfPlainClassTests
         var reader = new FilterReader(proteins);
         var node = reader.ReadNode(Sequence.FromText(detail.CreationHint));
 
-        // The display hint names the filter (a quoted token keeps its space); the group's
-        // conditions read their own tokens.
+        // The display hint names the filter or a condition's property (a quoted token keeps its
+        // space); the group's conditions read their own tokens.
         Assert.Equal("TargetProtein", reader.TypeName);
         Assert.Equal("Master proteins", node.Name);
         var group = Assert.Single(node.Nodes);
         Assert.Equal("AND", group.Name);
-        Assert.Equal(new[] { "Accession not equal P3", "IsMasterProtein is true", "Coverage between 10 and 90" }, group.Nodes.Select(n => n.Text));
+        Assert.Equal(new[] { "Accession not equal P3", "Master protein is true", "Coverage between 10 and 90" }, group.Nodes.Select(n => n.Text));
     }
 
     [Fact]

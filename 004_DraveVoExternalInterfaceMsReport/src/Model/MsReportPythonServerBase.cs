@@ -68,7 +68,7 @@ namespace DraveVo.ExternalInterface.MsReportAnalysis.Model
             {
                 response = await client.PostAsync(url, content, CancellationToken);
             }
-            catch (WebException)
+            catch (TaskCanceledException) when (!CancellationToken.IsCancellationRequested)
             {
                 Log.Error($"Could not get a response from server within the timeout limit ({this.Timeout.TotalSeconds} s)");
                 throw;
@@ -194,11 +194,11 @@ namespace DraveVo.ExternalInterface.MsReportAnalysis.Model
 
                     return localPath;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
                     Log.Error("Failed to get required file: " + path);
 
-                    throw new ArgumentException();
+                    throw new ArgumentException("Failed to get required file: " + path, ex);
                 }
             }
         }

@@ -18,7 +18,12 @@ namespace DraveVo.UI.Wpf.Controls
 
 		public static readonly DependencyProperty SettingsProperty =
 			DependencyProperty.Register("Settings", typeof(SettingsPersistence.AdditionalProcessingSettings), typeof(AdditionalProcessingEditor),
-			new PropertyMetadata(null));
+			new PropertyMetadata(null, (d, e) =>
+			{
+				// Runs for bindings too, which set the dependency property directly.
+				if (e.NewValue is SettingsPersistence.AdditionalProcessingSettings settings)
+					((AdditionalProcessingEditor)d).vm.InitSettings(settings);
+			}));
 
 		private readonly AdditionalProcessingEditorViewModel vm;
 
@@ -57,10 +62,8 @@ namespace DraveVo.UI.Wpf.Controls
 			}
 			set
 			{
-				// InitSettings runs only when Settings is assigned through this property in code;
-				// bindings set the dependency property directly and skip it.
+				// The property's change callback passes the settings to the view model.
 				SetValue(SettingsProperty, value);
-				vm.InitSettings(value);
                 DataContext = vm;
             }
         }

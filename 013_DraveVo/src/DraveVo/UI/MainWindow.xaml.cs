@@ -130,7 +130,7 @@ namespace DraveVo.UI
 				buttonExport.Content = "Cancel";
 
 				var samples = (from s in samplePanel.Samples where s.IsEnabled select s).ToArray();
-				cancellationTokenSource = new CancellationTokenSource();
+				var tokenSource = cancellationTokenSource = new CancellationTokenSource();
 				var configuration = new ProcessingConfiguration()
 				{
 					UseImputation = parameterEditor.Impute,
@@ -144,7 +144,7 @@ namespace DraveVo.UI
 					LayoutFileName = "Resources\\layout.xml",
 					OutputFileName = parameterEditor.OutputFilename,
 					Samples = samples,
-					FilterMap = filterPanel.SubsetContainers.ToDictionary(c => c.EntityDataType.DataTypeIdentifier, c => c.SelectedSubset.Details)
+					FilterMap = filterPanel.SubsetContainers.Where(c => c.SelectedSubset != null).ToDictionary(c => c.EntityDataType.DataTypeIdentifier, c => c.SelectedSubset.Details)
 				};
 
 				// Processing runs off the UI thread, so all UI updates below go through the
@@ -152,11 +152,21 @@ namespace DraveVo.UI
 				var processor = new Processor(configuration);
 				Task.Run(() =>
 				{
-					processor.Process();
+					var failed = false;
+					try
+					{
+						processor.Process();
+					}
+					catch (Exception ex)
+					{
+						failed = true;
+						log.Error("Processing failed.", ex);
+					}
 
 					// After a cancel, the click handler has already restored the button and
-					// panels, so they are restored here only on normal completion.
-					if (cancellationTokenSource != null && !cancellationTokenSource.IsCancellationRequested)
+					// panels, so they are restored here only when this run was not cancelled. The
+					// run's own source is read, since a new export may have replaced the field.
+					if (!tokenSource.IsCancellationRequested)
 					{
 						Dispatcher.Invoke(() =>
 						{
@@ -165,14 +175,14 @@ namespace DraveVo.UI
 						});
 						parameterEditor.Dispatcher.Invoke(() =>
 						{
-							if (parameterEditor.OpenAfterProcessing)
+							if (parameterEditor.OpenAfterProcessing && !failed)
 							{
 								Process.Start(configuration.OutputFileName);
 							}
 						});
 					}
 
-					cancellationTokenSource = null;
+					Interlocked.CompareExchange(ref cancellationTokenSource, null, tokenSource);
 				});
 			}
 			else

@@ -19,7 +19,7 @@ namespace FilterParser.Conditions
 			// The text after "is" becomes the value. For example, "istrue" gives "true".
 			string value = name.Substring(prefix.Length);
 			propertyDictionary.TryGetValue("NamedComparableFilterCondition/DisplayPropertyHint", out string symbol);
-			return new Node(property, prefix, value);
+			return new Node(symbol ?? property, prefix, value);
 		}
 	}
 }
