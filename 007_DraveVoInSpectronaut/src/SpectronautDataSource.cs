@@ -105,13 +105,13 @@ public class SpectronautDataSource : ProteomicsDataSource
             else
             {
                 var dir   = Path.GetDirectoryName(filename);
-                // Every definition must have a match in the folder that shares the design file's
-                // prefix.
+                // Every definition must have its file in the folder under the design file's
+                // prefix, the name the reader opens.
                 var files = Directory.Exists(dir) ? Directory.GetFiles(dir) : Array.Empty<string>();
 
                 var allDefs = new List<SourceFileDefinition> { designFileDefinition, proteinFileDefinition, };
                 foreach (var def in allDefs)
-                    if (!files.Any(f => def.IsFileNameValid(f) && GetResultSpecificPartOfTheName(f, def) == baseOfTheName))
+                    if (!files.Contains(GetStandardizedFileName(filename, def)))
                     {
                         retVal = false;
                         messages.Add(
