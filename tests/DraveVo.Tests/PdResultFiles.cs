@@ -13,7 +13,7 @@ namespace DraveVo.Tests;
 internal static class PdResultFiles
 {
     /// <summary>
-    /// The subset's filter, in the token form the view file keeps (read by 014's Filters).
+    /// The subset's filter, in the token form the view file keeps (read by the program's Filters).
     /// </summary>
     public const string SubsetFilter = "Filter TargetProtein FilterProperties 1 Filter/DisplayPropertyHint 'Master proteins' 1 NARY_AND 3 " +
         "not_equal FilterConditionProperties 1 NamedComparableFilterCondition/DisplayPropertyHint Accession property String Accession constant String P3 " +

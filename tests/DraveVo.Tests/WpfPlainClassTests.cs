@@ -9,7 +9,7 @@ using Xunit;
 namespace DraveVo.Tests;
 
 /// <summary>
-/// 014's plain classes, compiled into this project: the filter texts of a view file and the
+/// The program's plain classes, compiled into this project: the filter texts of a view file and the
 /// persisted settings.
 /// </summary>
 public class WpfPlainClassTests
