@@ -80,7 +80,7 @@ namespace DraveVo.In.ProteomeDiscoverer
                 var sampleinfos = sampleItems.SelectMany(g => g.SampleInfos).Distinct().ToArray();
 
                 items = new[] { new PdDisplayableSampleItem(new ProteomicsSample(tmtFixedChannelSampleGroupName, filenames.ToList()), sampleinfos) };
-                var container = new DataContainer<PdDisplayableSampleItem>(Core.Constants.StandardNames.X_QuanChannel, sampleItems);
+                var container = new DataContainer<PdDisplayableSampleItem>(Core.Constants.StandardNames.Container_QuanChannel, sampleItems);
                 provider.AddContainer(container);
             }
             else
@@ -107,7 +107,7 @@ namespace DraveVo.In.ProteomeDiscoverer
                     ratio.DisplayName = $"({n.DisplayName}) / ({d.DisplayName})";
             }
 
-            var ratioContainer = new DataContainer<QuanRatio>(Core.Constants.StandardNames.X_QuanRatio, ratios);
+            var ratioContainer = new DataContainer<QuanRatio>(Core.Constants.StandardNames.Container_QuanRatio, ratios);
             provider.AddContainer(ratioContainer);
 
             var sampleContainer = new DataContainer<PdDisplayableSampleItem>(EntityInfo.Sample.Name, items);

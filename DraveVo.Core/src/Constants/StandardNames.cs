@@ -8,9 +8,9 @@ namespace DraveVo.Core.Constants
     {
         public const string ProviderName_IsTmt = "IsTmt";
 
-        public const string X_QuanChannel = "QuanChannel";
-        public const string X_QuanRatio = "QuanRatio";
-        public const string X_FastaSource = "FastaSource";
+        public const string Container_QuanChannel = "QuanChannel";
+        public const string Container_QuanRatio = "QuanRatio";
+        public const string Container_FastaSource = "FastaSource";
 
         public const string Accessor_Index = "Index";
         public const string Accessor_SequenceData = "SequenceData";

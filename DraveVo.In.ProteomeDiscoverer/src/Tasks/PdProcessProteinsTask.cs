@@ -131,8 +131,8 @@ public class PdProcessProteinsTask : DraveVoTask
         }
 
         // Publish..
-        DataContainer<string> fastaSources = new(X_FastaSource, sources);
-        this.DataProvider.Add(X_FastaSource, fastaSources);
+        DataContainer<string> fastaSources = new(Container_FastaSource, sources);
+        this.DataProvider.Add(Container_FastaSource, fastaSources);
 
         if (this.CancellationToken.IsCancellationRequested)
         {
