@@ -55,8 +55,7 @@ namespace DraveVo.Core
         /// </summary>
         protected static string GetNormalizedName(string name)
         {
-            var normalized = name.ToUpper().Trim();
-            return NameNormalizationRegex.Replace(normalized.ToUpper(), "_");
+            return NameNormalizationRegex.Replace(name.ToUpper().Trim(), "_");
         }
 
         public string Version { get; set; }

@@ -16,8 +16,7 @@ namespace DraveVo.Core.Model
         /// </summary>
         public static string GetNormalizedName(string name)
         {
-            var normalized = name.ToUpper().Trim();
-            return NameNormalizationRegex.Replace(normalized.ToUpper(), "_");
+            return NameNormalizationRegex.Replace(name.ToUpper().Trim(), "_");
         }
     }
 }

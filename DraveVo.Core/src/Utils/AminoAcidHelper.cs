@@ -41,11 +41,9 @@ namespace DraveVo.Core.Utils
                     subSequenceLength++;
                 }
 
-                var aaSegment = new AASegment(sequenceString.Substring(subsequenceStartIndex, subSequenceLength),
-                    subsequenceFlag);
-
                 // Lazy iterator: segments are built only as the caller enumerates.
-                yield return aaSegment;
+                yield return new AASegment(sequenceString.Substring(subsequenceStartIndex, subSequenceLength),
+                    subsequenceFlag);
 
                 subsequenceStartIndex += subSequenceLength;
             }
@@ -86,7 +84,7 @@ namespace DraveVo.Core.Utils
         /// Gives indices of the text.
         /// </summary>
         /// <param name="text">Text to extract indices from.</param>
-        /// <param name="value">Index value to checj for.</param>
+        /// <param name="value">Index value to check for.</param>
         /// <returns>All indices of the text value in text.</returns>
         public static IEnumerable<int> IndicesOf(this string text, string value)
         {
