@@ -39,8 +39,7 @@ namespace DraveVo.Data.Providers
 
             keys.Add(key);
 
-            var item = new DataProviderItem(key, type, instance);
-            items.Add(item);
+            items.Add(new DataProviderItem(key, type, instance));
         }
     }
 }

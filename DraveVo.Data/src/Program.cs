@@ -16,9 +16,9 @@ namespace DraveVo.Data
     {
         static void Main(string[] args)
         {
-            var bob = new Dictionary<string, int>();
-            bob.Add("a", 1);
-            bob.Add("a", 2);
+            var values = new Dictionary<string, int>();
+            values.Add("a", 1);
+            values.Add("a", 2);
 
             var type = typeof(Test);
             // IsAssignableFrom returns false for a null argument.
