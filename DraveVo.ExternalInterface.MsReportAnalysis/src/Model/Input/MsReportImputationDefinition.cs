@@ -8,9 +8,9 @@ public class MsReportImputationDefinition
 
     private static MsReportImputationDefinition InitNullImputer() => new(null, new());
 
-    private MsReportImputationDefinition(string MsReportImputationTypeName, Dictionary<string, double> parameters)
+    private MsReportImputationDefinition(string imputationTypeName, Dictionary<string, double> parameters)
     {
-        ImputationTypeName = MsReportImputationTypeName;
+        ImputationTypeName = imputationTypeName;
 
         Parameters = parameters;
     }
@@ -26,20 +26,18 @@ public class MsReportImputationDefinition
 
         if (imputationStrategy is ImputeFromPercentileOfSingleSample percentileImputationStrategy)
         {
-            var isProteoName = Constants.Global.PercentileBasedImputationStrategyName;
+            var serverName = Constants.Global.PercentileBasedImputationStrategyName;
+            var parameters = new Dictionary<string, double>()
             {
-                var parameters = new Dictionary<string, double>()
-                {
-                    {"percentile", percentileImputationStrategy.Percentile},
-                    {"sigma", 0},
-                    {"seed", 0},
-                };
-                return new(isProteoName, parameters);
-            }
+                {"percentile", percentileImputationStrategy.Percentile},
+                {"sigma", 0},
+                {"seed", 0},
+            };
+            return new(serverName, parameters);
         }
         else if (imputationStrategy is ImputeFromMinSignalThreshold normalDistributionImputationStrategy)
         {
-            var isProteoName = Constants.Global.ThresholdImputationStrategyName;
+            var serverName = Constants.Global.ThresholdImputationStrategyName;
             var parameters = new Dictionary<string, double>()
             {
                 {"mu", 0},
@@ -47,7 +45,7 @@ public class MsReportImputationDefinition
                 {"seed", 64},
             };
 
-            return new(isProteoName, parameters);
+            return new(serverName, parameters);
         }
 
         throw new NotImplementedException("Selected");

@@ -5,7 +5,7 @@ namespace DraveVo.ExternalInterface.MsReportAnalysis.Model.Input
         public string Design { get; set; }
         public List<string> AccessionSources { get; set; } = new List<string>();
 
-        private List<string> GetAllFiles => AccessionSources.Concat(new List<string>()
+        private List<string> AllFiles => AccessionSources.Concat(new List<string>()
         {
             Design,
             Protein,
@@ -17,7 +17,7 @@ namespace DraveVo.ExternalInterface.MsReportAnalysis.Model.Input
         public string Peptide { get; set; }
         public string Ion { get; set; }
 
-        public List<string> GetDefinedFiles() => GetAllFiles.Where(x => string.IsNullOrWhiteSpace(x) == false).ToList();
+        public List<string> GetDefinedFiles() => AllFiles.Where(x => !string.IsNullOrWhiteSpace(x)).ToList();
 
         public void ChangePathsToForwardSlash()
         {
@@ -26,9 +26,7 @@ namespace DraveVo.ExternalInterface.MsReportAnalysis.Model.Input
             Peptide = ChangePathsToForwardSlash(Peptide);
             Ion = ChangePathsToForwardSlash(Ion);
 
-            var versatileSources = this.AccessionSources.Select(ChangePathsToForwardSlash).ToList();
-
-            this.AccessionSources = versatileSources;
+            AccessionSources = AccessionSources.Select(ChangePathsToForwardSlash).ToList();
         }
 
         private string ChangePathsToForwardSlash(string input)

@@ -4,13 +4,13 @@ namespace DraveVo.ExternalInterface.MsReportAnalysis.Model.Input;
 
 public class MsReportNormalizationDefinition
 {
-    public static MsReportNormalizationDefinition NullImputer = InitNull();
+    public static MsReportNormalizationDefinition NullNormalizer = InitNull();
 
     private static MsReportNormalizationDefinition InitNull() => new(null, new ());
 
-    protected private MsReportNormalizationDefinition(string MsReportNormalizationTypeName, Dictionary<string, double> parameters)
+    protected private MsReportNormalizationDefinition(string normalizationTypeName, Dictionary<string, double> parameters)
     {
-        NormalizationTypeName = MsReportNormalizationTypeName;
+        NormalizationTypeName = normalizationTypeName;
 
         Parameters = parameters;
     }
@@ -22,7 +22,7 @@ public class MsReportNormalizationDefinition
     public static MsReportNormalizationDefinition GenerateFrom(INormalizationStrategy strategy)
     {
         if (strategy == null)
-            return NullImputer;
+            return NullNormalizer;
 
         throw new NotImplementedException("Selected");
     }
