@@ -6,7 +6,7 @@ namespace DraveVo.ExternalInterface.MsReportAnalysis
     {
         private const string testAddress = "https://localhost:31000/proteomics/api/MockProcessSpectronautInput";
 
-        public static HttpResponseMessage RunX(int take)
+        public static HttpResponseMessage RunWithEmptyContent(int take)
         {
             using var client = new HttpClient();
 

@@ -18,9 +18,7 @@ namespace DraveVo.ExternalInterface.MsReportAnalysis.Model
         public async Task<MsReportAnalysisResult> PerformAnalysisAsync(MsReportInputs inputs)
         {
             Log.Debug("Talking to server @ " + Server.Address);
-            var proteoResult = await Server.GetResultForInputAsync(inputs);
-
-            return proteoResult;
+            return await Server.GetResultForInputAsync(inputs);
         }
     }
 }

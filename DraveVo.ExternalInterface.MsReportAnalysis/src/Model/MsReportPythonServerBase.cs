@@ -14,7 +14,6 @@ namespace DraveVo.ExternalInterface.MsReportAnalysis.Model
         protected MsReportPythonServerBase(string address, CancellationToken cancellationToken) : this(address)
         {
             this.CancellationToken = cancellationToken;
-            this.Address = address;
         }
 
         protected MsReportPythonServerBase(string address) : this()
@@ -44,9 +43,7 @@ namespace DraveVo.ExternalInterface.MsReportAnalysis.Model
                 .GetDefinedFiles()
                 .ForEach(requiredSourceFiles.Add);
 
-            var requestObject = new MsReportPythonServerRequestObject(ZipHelper.CreateZipFile(requiredSourceFiles, inputsAndMetaString));
-
-            return requestObject;
+            return new MsReportPythonServerRequestObject(ZipHelper.CreateZipFile(requiredSourceFiles, inputsAndMetaString));
         }
 
         protected virtual async Task<(byte[] ZipBytes, HttpStatusCode StatusCode)> QueryServerAsync(string url,
@@ -148,38 +145,34 @@ namespace DraveVo.ExternalInterface.MsReportAnalysis.Model
             if (serverResult == null)
                 throw new Exception("Could not finish analysis.");
 
-            var parsed = ParseResponse(serverResult, def: inputObj);
-
-            return parsed;
+            return ParseResponse(serverResult, inputObj);
         }
 
-        protected virtual MsReportAnalysisResult ParseResponse(MsReportPythonServerResult serverResult, MsReportInputs def)
+        protected virtual MsReportAnalysisResult ParseResponse(MsReportPythonServerResult serverResult, MsReportInputs inputs)
         {
             var files = ZipHelper.ReadZipFile(serverResult.ZipBytes).ToList();
 
-            var outFiles = def.OutputFiles;
+            var outFiles = inputs.OutputFiles;
 
-            var resObjs = new List<(string ZipPath, byte[] bytes, string LocalPath)>();
+            var filesToWrite = new List<(string ZipPath, byte[] bytes, string LocalPath)>();
 
-            var pathRoot = def.Hack_SaveLocation;
-            var retObj = new MsReportAnalysisResult()
+            var pathRoot = inputs.Hack_SaveLocation;
+            var result = new MsReportAnalysisResult()
             {
-                Design = m(outFiles.Design),
-                Protein = m(outFiles.Protein),
+                Design = ToLocalPath(outFiles.Design),
+                Protein = ToLocalPath(outFiles.Protein),
             };
 
             Directory.CreateDirectory(pathRoot);
 
-            foreach (var resourceObject in resObjs)
+            foreach (var (zipPath, byteArray, localPath) in filesToWrite)
             {
-                var (zipPath, byteArray, localPath) = resourceObject;
-
                 File.WriteAllBytes(localPath, byteArray);
             }
 
-            return retObj;
+            return result;
 
-            string? m(string? path)
+            string? ToLocalPath(string? path)
             {
                 if (string.IsNullOrWhiteSpace(path))
                     return null;
@@ -190,7 +183,7 @@ namespace DraveVo.ExternalInterface.MsReportAnalysis.Model
 
                     var localPath = Path.Combine(pathRoot, target.FileName);
 
-                    resObjs.Add((target.FileName, target.Bytes, localPath));
+                    filesToWrite.Add((target.FileName, target.Bytes, localPath));
 
                     return localPath;
                 }

@@ -14,8 +14,6 @@ public class MsReportSpectronautPostProcessorTask : DraveVoTask
         MsReportProvider = new MockMsReportAnalysisProvider();
         var mockServer = new MockMsReportPythonServer();
         MsReportProvider = new MsReportPythonServerAnalysisProvider(mockServer);
-
-        var server = new MsReportPythonServer("https://analysis-staging.example/proteomics/api/ProcessSpectronautInput");
     }
 
     private IMsReportAnalysisProvider MsReportProvider { get; set; }
@@ -31,8 +29,6 @@ public class MsReportSpectronautPostProcessorTask : DraveVoTask
 
         // instantiate provider with server
         MsReportProvider = new MsReportPythonServerAnalysisProvider(server);
-
-        var _ = config.PrimaryDataSource;
 
         var inputs = this.DataProvider.GetData<MsReportInputs>();
 
