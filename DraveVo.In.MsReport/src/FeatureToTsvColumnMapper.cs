@@ -62,7 +62,6 @@ public class FeatureToTsvColumnMapper {
     #endregion
 
     private void ParseConfigFileLines(IEnumerable<string> dataLines, string[] headerEntries) {
-        var staticLoggerTempInstance = LogManager.GetLogger(typeof(FeatureToTsvColumnMapper));
         var indexCount = headerEntries.Length;
         foreach (var configEntry in dataLines) {
             // Blank lines, such as the one left by a trailing newline, are skipped.
@@ -118,61 +117,54 @@ public class FeatureToTsvColumnMapper {
     }
     
     private OnePerSourceObjectTsvToEntityMapperDefinition? GetSingleEntityMapperEntry(string[] tsvEntries, DataMapperEntityType mappingEntityType) {
-        var staticLoggerTempInstance = LogManager.GetLogger(typeof(FeatureToTsvColumnMapper));
-        var (parsedOk, targetType, relatedType, valueTransformer, sourceProperty, targetColumn) = GetSharedPropertiesOfEntityMapperEntries(tsvEntries);
+        var (parsedOk, targetType, propertyType, valueTransformer, sourceProperty, targetColumn) = GetSharedPropertiesOfEntityMapperEntries(tsvEntries);
         if (!parsedOk) {
             return null;
         }
 
-        var targetPropertyName = tsvEntries[7];
-        var targetPropertyType = tsvEntries[8];
+        var separator = tsvEntries[8];
         // Column 7 must read "true" or "false" in any case. Any other text makes bool.Parse throw
         // and aborts parsing of the whole file.
-        bool mapRegardlessOfEmptyValue = bool.Parse(targetPropertyName);
+        bool featureNameComesFirst = bool.Parse(tsvEntries[7]);
         return new OnePerSourceObjectTsvToEntityMapperDefinition(
-            targetType, sourceProperty, relatedType, targetColumn, targetPropertyType, mapRegardlessOfEmptyValue, mappingEntityType,
+            targetType, sourceProperty, propertyType, targetColumn, separator, featureNameComesFirst, mappingEntityType,
             valueTransformer);
     }
     
     private OnePerSetOfSourceObjectsTsvToEntityMapperDefinition? GetMultiEntityMapperEntry(string[] tsvEntries, DataMapperEntityType mappingEntityType) {
-        var staticLoggerTempInstance = LogManager.GetLogger(typeof(FeatureToTsvColumnMapper));
-        var (parsedOk, targetType, relatedType, valueTransformer, sourceProperty, targetColumn) = GetSharedPropertiesOfEntityMapperEntries(tsvEntries);
+        var (parsedOk, targetType, propertyType, valueTransformer, sourceProperty, targetColumn) = GetSharedPropertiesOfEntityMapperEntries(tsvEntries);
         if (!parsedOk) {
             return null;
         }
 
-        var targetPropertyName = tsvEntries[7];
-        var targetPropertyType = tsvEntries[8];
-        var entityRelatedProperty = tsvEntries[9];
+        var separator = tsvEntries[8];
+        var entityNameDelimiter = tsvEntries[9];
         var iteratedContainerName = tsvEntries[10];
 
-        bool mapRegardlessOfEmptyValue = bool.Parse(targetPropertyName);
+        bool featureNameComesFirst = bool.Parse(tsvEntries[7]);
         return new OnePerSetOfSourceObjectsTsvToEntityMapperDefinition(
-            targetType, sourceProperty, relatedType, targetColumn, targetPropertyType, mapRegardlessOfEmptyValue,
-            entityRelatedProperty, mappingEntityType, iteratedContainerName, valueTransformer);
+            targetType, sourceProperty, propertyType, targetColumn, separator, featureNameComesFirst,
+            entityNameDelimiter, mappingEntityType, iteratedContainerName, valueTransformer);
     }
     private GlobalTsvToEntityMapperDefinition? GetGlobalEntityMapperEntry(string[] tsvEntries) {
-        var staticLoggerTempInstance = LogManager.GetLogger(typeof(FeatureToTsvColumnMapper));
-        var (parsedOk, targetType, relatedType, valueTransformer, sourceProperty, targetColumn) = GetSharedPropertiesOfEntityMapperEntries(tsvEntries);
+        var (parsedOk, targetType, propertyType, valueTransformer, sourceProperty, targetColumn) = GetSharedPropertiesOfEntityMapperEntries(tsvEntries);
         if (!parsedOk) {
             return null;
         }
-        return new GlobalTsvToEntityMapperDefinition(targetType, sourceProperty, relatedType, targetColumn, valueTransformer);
+        return new GlobalTsvToEntityMapperDefinition(targetType, sourceProperty, propertyType, targetColumn, valueTransformer);
     }
     private (bool parsedOk, 
         Type targetType, 
-        Type relatedType, 
+        Type propertyType, 
         IValueTransformer valueTransformer, 
         string sourceProperty, 
         string targetColumn) GetSharedPropertiesOfEntityMapperEntries(string[] tsvEntries) {
 
-        var staticLoggerTempInstance = LogManager.GetLogger(typeof(FeatureToTsvColumnMapper));
-        
-        // Field layout: 1 target type, 2 source property, 3 related type, 4 column name, 5
+        // Field layout: 1 target type, 2 source property, 3 property type, 4 column name, 5
         // transformer type, 6 transformer config.
         var targetTypeName = tsvEntries[1];
         var sourcePropertyName = tsvEntries[2];
-        var relatedTypeName = tsvEntries[3];
+        var propertyTypeName = tsvEntries[3];
         var targetColumnName = tsvEntries[4];
         var transformerTypeName = tsvEntries[5];
         var transformerConfig = tsvEntries[6];
@@ -181,23 +173,23 @@ public class FeatureToTsvColumnMapper {
         
         var targetType = TryGetTypeFromNameInAnyAssembly(targetTypeName);
         if (targetType == null) {
-            staticLoggerTempInstance.Warn("Bad type in mapper " + targetTypeName);
+            Log.Warn("Bad type in mapper " + targetTypeName);
             return nullReturn;
         }
 
-        var relatedType = TryGetTypeFromNameInAnyAssembly(relatedTypeName);
-        if (relatedType == null) {
-            staticLoggerTempInstance.Warn($"Bad type in mapper {relatedTypeName}");
+        var propertyType = TryGetTypeFromNameInAnyAssembly(propertyTypeName);
+        if (propertyType == null) {
+            Log.Warn($"Bad type in mapper {propertyTypeName}");
             return nullReturn;
         }
 
         if (string.IsNullOrWhiteSpace(sourcePropertyName)) {
-            staticLoggerTempInstance.Warn($"Empty property for {targetTypeName}, skipping");
+            Log.Warn($"Empty property for {targetTypeName}, skipping");
             return nullReturn;
         }
         
         if (string.IsNullOrWhiteSpace(targetColumnName)) {
-            staticLoggerTempInstance.Warn($"Empty column for {targetTypeName} :: {sourcePropertyName}, skipping");
+            Log.Warn($"Empty column for {targetTypeName} :: {sourcePropertyName}, skipping");
             return nullReturn;
         }
 
@@ -210,12 +202,12 @@ public class FeatureToTsvColumnMapper {
                 // if there is a transformer given that is bad then fail
                 // otherwise the transformer is likely "null" or empty
                 // leading to a null transformer.
-                staticLoggerTempInstance.Warn("Bad type in mapper " + transformerTypeName);
+                Log.Warn("Bad type in mapper " + transformerTypeName);
                 return nullReturn;
             }
         }
         else if (!typeof(IValueTransformer).IsAssignableFrom(transformerType)) {
-            staticLoggerTempInstance.Warn("Selected transformer type does not implement IValueTransformer " + transformerTypeName);
+            Log.Warn("Selected transformer type does not implement IValueTransformer " + transformerTypeName);
             return nullReturn;
         }        
         else {
@@ -224,7 +216,7 @@ public class FeatureToTsvColumnMapper {
             valueTransformer = (IValueTransformer)Activator.CreateInstance(transformerType, transformerConfig);
         }
         
-        return (true, targetType, relatedType, valueTransformer, sourcePropertyName, targetColumnName);
+        return (true, targetType, propertyType, valueTransformer, sourcePropertyName, targetColumnName);
     }
 
     private Type? TryGetTypeFromNameInAnyAssembly(string typeName) {
