@@ -13,8 +13,7 @@ namespace DraveVo.In.MsReport
     {
         private static string InitializeFilter()
         {
-            var res = $"MsReport design file (*{Global.DesignFileExtension})|*{Global.DesignFileExtension}";
-            return res;
+            return $"MsReport design file (*{Global.DesignFileExtension})|*{Global.DesignFileExtension}";
         }
 
         public override string ResultFileFilter { get; } = InitializeFilter();
@@ -130,11 +129,11 @@ namespace DraveVo.In.MsReport
             {
                 // Rows with fewer fields than the highest matched column index throw; extra fields
                 // are ignored.
-                var arr = line.Split('\t');
-                var sampleName = arr[sampleColumn];
-                var replicateName = arr[replicateColumn];
-                var experiment = arr[experimentColumn];
-                var filename = arr[filenameColumn];
+                var fields = line.Split('\t');
+                var sampleName = fields[sampleColumn];
+                var replicateName = fields[replicateColumn];
+                var experiment = fields[experimentColumn];
+                var filename = fields[filenameColumn];
                 var msReportDesignDefinition = new MsReportDesignDefinition()
                 {
                     SampleName = sampleName,

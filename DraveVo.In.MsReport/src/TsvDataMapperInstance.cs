@@ -69,9 +69,9 @@ internal class TsvDataMapperInstance
         // returns null, the raw value is stored.
         if (Definition is null or ITsvToEntityMapperDefinitionOneToOne)
         {
-            var x = Transformer?.Transform(sourceValue) ?? sourceValue;
-            Accessor.SetValue(instance, x);
-            return x;
+            var value = Transformer?.Transform(sourceValue) ?? sourceValue;
+            Accessor.SetValue(instance, value);
+            return value;
         }
         // One-to-many values arrive as a string-keyed dictionary, which is transformed in place
         // and then assigned as a whole.
@@ -152,14 +152,14 @@ internal class TsvDataMapperInstance
 
         // Only reached outside Global mode, which assumes the definition is one-to-many; any other
         // kind fails on the dereference below.
-        var x = Definition as ITsvToEntityMapperDefinitionOneToMany;
+        var definition = Definition as ITsvToEntityMapperDefinitionOneToMany;
 
-        var fnCf = x!.FeatureNameComesFirst;
-        var separator = x.FeatureToEntitySeparator;
+        var featureNameComesFirst = definition!.FeatureNameComesFirst;
+        var separator = definition.FeatureToEntitySeparator;
         var namePart = GetEntitySpecificString(entityItems);
         // For example, feature "Intensity", separator "_" and entity "S1" give "Intensity_S1" when
         // the feature comes first, otherwise "S1_Intensity".
-        var expectedTitle = fnCf ? x.SourceDataColumnName + separator + namePart : namePart + separator + x.SourceDataColumnName;
+        var expectedTitle = featureNameComesFirst ? definition.SourceDataColumnName + separator + namePart : namePart + separator + definition.SourceDataColumnName;
 
         // Header titles are compared ignoring case; the first match wins.
         return TsvColumnLocators.FirstOrDefault(locator => locator.HeaderTitle.Equals(expectedTitle, StringComparison.OrdinalIgnoreCase));

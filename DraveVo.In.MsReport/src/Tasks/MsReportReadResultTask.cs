@@ -176,9 +176,7 @@ namespace DraveVo.In.MsReport.Tasks
 
                 var accessor = AutoCreateAppropriateAccessor<TContainerObjectType>(tsvToEntityMapperDefinition, dataContainer);
 
-                var newMapper = new TsvDataMapperInstance(accessor, tsvToEntityMapperDefinition, usedLocators, tsvImportFieldMapper.LocatorToEntityMapping);
-
-                availableMapperInstances.Add(newMapper);
+                availableMapperInstances.Add(new TsvDataMapperInstance(accessor, tsvToEntityMapperDefinition, usedLocators, tsvImportFieldMapper.LocatorToEntityMapping));
             }
 
             // generate data index column
@@ -274,9 +272,7 @@ namespace DraveVo.In.MsReport.Tasks
 
             // The index mapper has only an accessor. It receives the running index directly and
             // reads no column.
-            var indexingMapper = new TsvDataMapperInstance(uidAccessor, null, null, null);
-
-            return indexingMapper;
+            return new TsvDataMapperInstance(uidAccessor, null, null, null);
         }
 
         private T GenerateProteomicsEntityFromTsvLine<T>(string[] tsvRecordFields, List<TsvDataMapperInstance> mappers)
@@ -377,10 +373,10 @@ namespace DraveVo.In.MsReport.Tasks
             return ObjectHelper.ParseStringAsTypeOrDefault(readyToParse, fieldType);
         }
 
-        private string TsvStringPreparse(string sourceValue, Type typ)
+        private string TsvStringPreparse(string sourceValue, Type type)
         {
             // MsReport string values for doubles are NOT written in invariant culture (comma instead of dot)
-            if ((typ == typeof(double)) || (typ == typeof(float)))
+            if ((type == typeof(double)) || (type == typeof(float)))
             {
                 if (string.IsNullOrWhiteSpace(sourceValue))
                 {
