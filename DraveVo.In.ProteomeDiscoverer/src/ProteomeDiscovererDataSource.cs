@@ -65,13 +65,13 @@ namespace DraveVo.In.ProteomeDiscoverer
             if (filename == null || string.IsNullOrWhiteSpace(filename))
                 return (false, new List<string>() { "Empty filename" });
 
-            bool info = true;
+            bool canImport = true;
             List<string> messages = new List<string>();
            
             // A missing file does not return early, so the folder checks still add their messages.
             if (File.Exists(filename) == false)
             {
-                info = false;
+                canImport = false;
                 messages.Add("Selected file does not exist " + filename);
             }
 
@@ -86,12 +86,12 @@ namespace DraveVo.In.ProteomeDiscoverer
                 // case-sensitive.
                 if (!filesInFolder.Any(x => Path.GetFileName(x) == Path.GetFileNameWithoutExtension(filename) + reqFileExtension))
                 {
-                    info = false;
+                    canImport = false;
                     messages.Add("Cannot find a " + reqFileExtension + " file in " + dir);
                 }
 
             }
-            return (info, messages);
+            return (canImport, messages);
         }
     }
 }

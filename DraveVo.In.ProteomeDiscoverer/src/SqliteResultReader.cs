@@ -80,8 +80,7 @@ namespace DraveVo.In.ProteomeDiscoverer
                 var sampleinfos = sampleItems.SelectMany(g => g.SampleInfos).Distinct().ToArray();
 
                 items = new[] { new PdDisplayableSampleItem(new ProteomicsSample(tmtFixedChannelSampleGroupName, filenames.ToList()), sampleinfos) };
-                var container = new DataContainer<PdDisplayableSampleItem>(Core.Constants.StandardNames.Container_QuanChannel, sampleItems);
-                provider.AddContainer(container);
+                provider.AddContainer(new DataContainer<PdDisplayableSampleItem>(Core.Constants.StandardNames.Container_QuanChannel, sampleItems));
             }
             else
             {
@@ -99,16 +98,14 @@ namespace DraveVo.In.ProteomeDiscoverer
                 // DisplayName.
                 var numerator = ratio.SampleGroupInNumerator.First();
                 var denominator = ratio.SampleGroupInDenominator.First();
-                var n = items.FirstOrDefault(s => s.Key == numerator.Key);
-                var d = items.FirstOrDefault(s => s.Key == denominator.Key);
+                var numeratorItem = items.FirstOrDefault(s => s.Key == numerator.Key);
+                var denominatorItem = items.FirstOrDefault(s => s.Key == denominator.Key);
 
-
-                if (n != null && d != null)
-                    ratio.DisplayName = $"({n.DisplayName}) / ({d.DisplayName})";
+                if (numeratorItem != null && denominatorItem != null)
+                    ratio.DisplayName = $"({numeratorItem.DisplayName}) / ({denominatorItem.DisplayName})";
             }
 
-            var ratioContainer = new DataContainer<QuanRatio>(Core.Constants.StandardNames.Container_QuanRatio, ratios);
-            provider.AddContainer(ratioContainer);
+            provider.AddContainer(new DataContainer<QuanRatio>(Core.Constants.StandardNames.Container_QuanRatio, ratios));
 
             var sampleContainer = new DataContainer<PdDisplayableSampleItem>(EntityInfo.Sample.Name, items);
             provider.AddContainer(sampleContainer);
@@ -189,13 +186,12 @@ namespace DraveVo.In.ProteomeDiscoverer
             // are set.
             var fixedModifications = new HashSet<char>(
               resultContext.Workflows.FirstOrDefault(w => w.WorkflowType == WorkflowType.Processing).WorkflowTree
-                .Where(n => n.Category == "Sequence Database Search")
-                .SelectMany(searchNode => searchNode.ProcessingNodeParameters, (searchNode, p) => new { searchNode, p })
-                .Where(a => a.p.IntendedPurpose == "StaticModification" && !string.IsNullOrWhiteSpace(a.p.Value))
-                .Select(a => new { a, modification = Deserialize.FromText<Modification>(a.p.Value) })
-                .SelectMany(a => a.modification.GetAminoAcids(), (a, acid) => new { a, acid })
-                .Where(a => a.acid.Length == 1)
-                .Select(a => a.acid.First())
+                .Where(n => n.Category == NodeCategories.Identification)
+                .SelectMany(searchNode => searchNode.ProcessingNodeParameters)
+                .Where(p => p.IntendedPurpose == "StaticModification" && !string.IsNullOrWhiteSpace(p.Value))
+                .SelectMany(p => Deserialize.FromText<Modification>(p.Value).GetAminoAcids())
+                .Where(acid => acid.Length == 1)
+                .Select(acid => acid.First())
             );
 
             if (cancellationToken.IsCancellationRequested) return;
@@ -252,10 +248,10 @@ namespace DraveVo.In.ProteomeDiscoverer
             if (cancellationToken.IsCancellationRequested) return;
             // This is a second, separate load of proteins, used only to fill each group's member
             // list. The group links below are set on the pruned proteinContainer.
-            var proteinContainer2 = resultContext.CreateContainer<Core.Model.Proteomics.Protein>(EntityInfo.Protein.Name, proteinDataType);
+            var groupMemberContainer = resultContext.CreateContainer<Core.Model.Proteomics.Protein>(EntityInfo.Protein.Name, proteinDataType);
 
             if (cancellationToken.IsCancellationRequested) return;
-            resultContext.Connect(proteinGroupContainer, proteinContainer2, (proteinGroup, protein, data) => proteinGroup.Proteins.Add(protein));
+            resultContext.Connect(proteinGroupContainer, groupMemberContainer, (proteinGroup, protein, data) => proteinGroup.Proteins.Add(protein));
 
             if (cancellationToken.IsCancellationRequested) return;
             resultContext.Connect(proteinContainer, proteinGroupContainer, (protein, proteinGroup, data) =>
@@ -264,9 +260,8 @@ namespace DraveVo.In.ProteomeDiscoverer
                 // ProteinGroupAccessions lists the other members of the group, leaving out the
                 // protein itself. With members A, B and C, protein B gets A and C joined by the
                 // separator.
-                var accs = proteinGroup.Proteins.Select(p => p.Accession);
-                accs = accs.Except(new[] { protein.Accession });
-                protein.ProteinGroupAccessions = string.Join(Core.Constants.FormattingParameters.ProteinGroupAccessionSeparator, accs);
+                var accessions = proteinGroup.Proteins.Select(p => p.Accession).Except(new[] { protein.Accession });
+                protein.ProteinGroupAccessions = string.Join(Core.Constants.FormattingParameters.ProteinGroupAccessionSeparator, accessions);
             });
 
             if (cancellationToken.IsCancellationRequested) return;
@@ -284,8 +279,7 @@ namespace DraveVo.In.ProteomeDiscoverer
                             protein.PeptideIsoforms.Add(peptideIsoform);
 
                             var indices = protein.Sequence.IndicesOf(peptideIsoform.Sequence).ToArray();
-                            var isoformInstance = new PeptideIsoformInstance(protein, peptideIsoform, indices);
-                            peptideIsoform.PeptideIsoformInstances.Add(isoformInstance);
+                            peptideIsoform.PeptideIsoformInstances.Add(new PeptideIsoformInstance(protein, peptideIsoform, indices));
                         }
                     );
                 // Isoforms that end up without proteins or without PSMs are removed before
@@ -319,8 +313,7 @@ namespace DraveVo.In.ProteomeDiscoverer
                     foreach (var keyValuePair in isoform.ModificationMap)
                         aminoAcids[keyValuePair.Key].Flag = ModificationProbabilities.GetFlag(keyValuePair.Value);
 
-                    var segments = aminoAcids.GetSegments().ToArray();
-                    isoform.SequenceData = segments;
+                    isoform.SequenceData = aminoAcids.GetSegments().ToArray();
                 }
             }
         }
