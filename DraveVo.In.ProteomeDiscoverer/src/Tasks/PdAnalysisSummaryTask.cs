@@ -141,10 +141,9 @@ namespace DraveVo.In.ProteomeDiscoverer.Tasks
 
 			builder.AppendLine("Proteins were filtered to be identified by a minimum of 2 PSMs in at least 1 sample./Identified proteins were filtered to contain at least 3 quantified peptide groups.");
 
-			var text = builder.ToString();
 			var summary = new AnalysisSummary
 			{
-				Text = text
+				Text = builder.ToString()
 			};
 
 			DataProvider.Add("analysis", summary);
@@ -219,8 +218,6 @@ namespace DraveVo.In.ProteomeDiscoverer.Tasks
 			{
 				throw new Exception("No matching fastas in the database");
 			}
-
-			var f0 = Path.GetFileNameWithoutExtension(fastaFiles[0].VirtualFileName);
 
 			if (fastas.Any())
 			{
@@ -385,8 +382,7 @@ namespace DraveVo.In.ProteomeDiscoverer.Tasks
 		{
 			// When the accession is not in the unimod map, the modification's own name is used
 			// instead.
-			if (!unimodMap.TryGetValue(modXml.UnimodAccession, out var name))
-				name = null;
+			unimodMap.TryGetValue(modXml.UnimodAccession, out var name);
 			var aminoAcidNames =
 				TextHelper.GetListing(
 					modXml.GetAminoAcids().Select(a =>

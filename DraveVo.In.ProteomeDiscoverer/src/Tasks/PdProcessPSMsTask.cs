@@ -24,7 +24,6 @@ public class PdProcessPSMsTask : DraveVoTask
     protected override async Task Process()
     {
         Log.Info("Processing PSMs...");
-        DataProvider.GetData<ProcessingConfiguration>();
         var container = DataProvider.GetContainer<PeptideSpectrumMatch>();
         // Every PSM gets a value here, so later readers can assume sequence data is present.
         var sequenceDataAccessor = container.CreateAccessor<AASegment[]>(StandardNames.Accessor_SequenceData);
@@ -118,7 +117,7 @@ public class PdProcessPSMsTask : DraveVoTask
             }
 
 
-            var aminosArr = psm.Sequence
+            var aminoAcids = psm.Sequence
                 .Select(a => new AminoAcid(a, AAFlag.Unmodified))
                 .ToArray();
 
@@ -127,12 +126,11 @@ public class PdProcessPSMsTask : DraveVoTask
             // 0..Length-1 throws.
             foreach (var modPosition in psm.ModificationMap)
             {
-                aminosArr[modPosition.Key].Flag =
+                aminoAcids[modPosition.Key].Flag =
                     ModificationProbabilities.GetFlag(modPosition.Value);
             }
 
-            var sequence = aminosArr.GetSegments().ToArray();
-            sequenceDataAccessor.SetValue(psm, sequence);
+            sequenceDataAccessor.SetValue(psm, aminoAcids.GetSegments().ToArray());
 
             if (psmAreaAccessor != null)
             {

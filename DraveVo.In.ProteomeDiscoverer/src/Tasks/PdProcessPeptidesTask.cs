@@ -35,13 +35,13 @@ public class PdProcessPeptidesTask : DraveVoTask
         PeptideGroup[] peptides = container.Items.ToArray();
 
         Accessors.DataAccessor sequenceAccessor = container.CreateAccessor<AASegment[]>(Accessor_SequenceData);
-        Dictionary<string, PdDisplayableSampleItem?> samples = this.DataProvider.GetContainer<PdDisplayableSampleItem>().Items.ToArray().ToDictionary(s => s.Key);
+        Dictionary<string, PdDisplayableSampleItem?> samples = this.DataProvider.GetContainer<PdDisplayableSampleItem>().Items.ToDictionary(s => s.Key);
 
         // Processed area..         AreaPerSampleProcessed
         Accessors.DataAccessor? processedAreaAccessor = container.Accessors.FirstOrDefault(v => v.Guid == Semantics.ProcessedAreaGuid);
         if (processedAreaAccessor != null)
         {
-            _ = container.RegisterAccessorToName(Accessor_AreaPerSampleProcessed, processedAreaAccessor);
+            container.RegisterAccessorToName(Accessor_AreaPerSampleProcessed, processedAreaAccessor);
         }
 
         // Abundances.      AbundanceMap
@@ -49,21 +49,21 @@ public class PdProcessPeptidesTask : DraveVoTask
         abundanceMapAccessor ??= container.Accessors.FirstOrDefault(a => a.Semantics.Contains("ResultItemDataPurpose/QuanAbundances"));
         if (abundanceMapAccessor != null)
         {
-            _ = container.RegisterAccessorToName(Accessor_AbundanceMap, abundanceMapAccessor);
+            container.RegisterAccessorToName(Accessor_AbundanceMap, abundanceMapAccessor);
         }
 
         // Ratios..         RatioMap
         Accessors.DataAccessor? ratioMapAccessor = container.Accessors.FirstOrDefault(v => v.Guid == ColumnGuids.FoldChanges);
         if (ratioMapAccessor != null)
         {
-            _ = container.RegisterAccessorToName(Accessor_FoldchangeMap, ratioMapAccessor);
+            container.RegisterAccessorToName(Accessor_FoldchangeMap, ratioMapAccessor);
         }
 
         // Log Ratios..     LogRatioMap
         Accessors.DataAccessor? logRatioMapAccessor = container.Accessors.FirstOrDefault(v => v.Guid == ColumnGuids.LogFoldChanges);
         if (logRatioMapAccessor != null)
         {
-            _ = container.RegisterAccessorToName(Accessor_LogFoldchangeMap, logRatioMapAccessor);
+            container.RegisterAccessorToName(Accessor_LogFoldchangeMap, logRatioMapAccessor);
         }
 
         for (int i = 0; i < peptides.Length; i++)

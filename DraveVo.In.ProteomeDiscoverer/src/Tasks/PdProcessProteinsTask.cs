@@ -97,12 +97,11 @@ public class PdProcessProteinsTask : DraveVoTask
         Accessors.DataAccessor? ratioMapAccessor = container.Accessors.FirstOrDefault(v => v.Guid == (processingConfiguration.UseImputation ? ColumnGuids.ImputedFoldChanges : ColumnGuids.FoldChanges));
         if (ratioMapAccessor != null)
         {
-            _ = container.RegisterAccessorToName(Accessor_RatioMap, ratioMapAccessor);
+            container.RegisterAccessorToName(Accessor_RatioMap, ratioMapAccessor);
         }
 
         // Scan for FASTA file containing sources and extract external links.
         Regex hyperLinkMatcher = new(@"source=""(?<src>[^"",]*)(?:,(?<href>[^""]+))?""");
-        IEnumerator<Match>? matches;
 
         HashSet<string> sources = new();
 
@@ -113,16 +112,14 @@ public class PdProcessProteinsTask : DraveVoTask
 
         foreach (Protein protein in proteins)
         {
-            matches = hyperLinkMatcher.Matches(protein.FastaTitleLines).AsEnumerable().GetEnumerator();
-
-            while (matches.MoveNext())
+            foreach (Match match in hyperLinkMatcher.Matches(protein.FastaTitleLines))
             {
-                if (matches.Current.Success)
+                if (match.Success)
                 {
-                    string source = matches.Current.Groups["src"].Value;
-                    string link = matches.Current.Groups["href"].Value;
+                    string source = match.Groups["src"].Value;
+                    string link = match.Groups["href"].Value;
 
-                    _ = sources.Add(source);
+                    sources.Add(source);
 
                     // A later header for the same source overwrites the earlier link.
                     protein.HyperLinkMap[source] = link;
@@ -189,13 +186,13 @@ public class PdProcessProteinsTask : DraveVoTask
                 // into another.
                 var aminoAcids = protein.Sequence.Select(c => new AminoAcid(c, AAFlag.None)).ToArray();
 
-                _ = protein.PeptideSpectrumMatchesPerSample.TryGetValue(sample, out HashSet<PeptideSpectrumMatch>? matchesForSample);
+                protein.PeptideSpectrumMatchesPerSample.TryGetValue(sample, out HashSet<PeptideSpectrumMatch>? matchesForSample);
 
                 foreach (PeptideSpectrumMatch match in matchesForSample ?? Enumerable.Empty<PeptideSpectrumMatch>())
                 {
                     string woIlsPrefix = match.Sequence.RemoveIsoleucine();
 
-                    int prefixStart = woIlsSequence.IndexOf(woIlsPrefix, StringComparison.OrdinalIgnoreCase);
+                    int prefixStart;
 
                     int searchSinceIndex = 0;
                     // Every occurrence is marked; the search resumes just past each hit, so
@@ -220,14 +217,12 @@ public class PdProcessProteinsTask : DraveVoTask
                     }
                 }
 
-                AASegment[] segments = aminoAcids.GetSegments().ToArray();
-
-                sequenceMap.Add(sample, segments);
+                sequenceMap.Add(sample, aminoAcids.GetSegments().ToArray());
 
                 // Coverage is the fraction of residues carrying any flag: 30 marked of 120 gives
                 // 0.25.
-                float cov = (float)aminoAcids.Count(s => s.Flag != AAFlag.None) / aminoAcids.Length;
-                coveragesMap.Add(sample, cov);
+                float coverage = (float)aminoAcids.Count(s => s.Flag != AAFlag.None) / aminoAcids.Length;
+                coveragesMap.Add(sample, coverage);
             }
         }
     }
