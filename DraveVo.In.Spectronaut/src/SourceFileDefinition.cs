@@ -5,7 +5,7 @@ namespace DraveVo.In.Spectronaut;
 internal class SourceFileDefinition
 {
     public SourceFileIndicatorType SourceFileIndicatorType { get; set; }
-    public string SourceFileIndiciatorContent { get; set; }
+    public string SourceFileIndicatorContent { get; set; }
     public Regex? FileNameRegex { get; set; }
     public string DisplayName { get; set; }
 
@@ -18,7 +18,7 @@ internal class SourceFileDefinition
         switch (SourceFileIndicatorType)
         {
             case SourceFileIndicatorType.Suffix :
-                if (!s.EndsWith(SourceFileIndiciatorContent))
+                if (!s.EndsWith(SourceFileIndicatorContent))
                     return false;
                 break;
             default :

@@ -1,8 +1,3 @@
-#region
-
-
-#endregion
-
 namespace DraveVo.In.Spectronaut;
 
 /// <summary>

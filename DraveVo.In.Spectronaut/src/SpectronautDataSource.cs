@@ -31,7 +31,7 @@ public class SpectronautDataSource : ProteomicsDataSource
         switch (designFileDefinition.SourceFileIndicatorType)
         {
             case SourceFileIndicatorType.Suffix :
-                var suffix = designFileDefinition.SourceFileIndiciatorContent;
+                var suffix = designFileDefinition.SourceFileIndicatorContent;
                 return $"{Name} design file (*{suffix})|*{suffix}";
             default :
                 throw new NotImplementedException();
@@ -42,7 +42,7 @@ public class SpectronautDataSource : ProteomicsDataSource
     {
         DisplayName              = "design file",
         SourceFileIndicatorType  = Constants.Global.SpectronautDesignFileStringPosition,
-        SourceFileIndiciatorContent = Constants.Global.SpectronautDesignFileString,
+        SourceFileIndicatorContent = Constants.Global.SpectronautDesignFileString,
         FileNameRegex            = null
     };
 
@@ -50,7 +50,7 @@ public class SpectronautDataSource : ProteomicsDataSource
     {
         DisplayName              = "protein file",
         SourceFileIndicatorType  = Constants.Global.SpectronautProteinFileStringPosition,
-        SourceFileIndiciatorContent = Constants.Global.SpectonautProteinFileString,
+        SourceFileIndicatorContent = Constants.Global.SpectronautProteinFileString,
         FileNameRegex            = null
     };
 
@@ -59,7 +59,7 @@ public class SpectronautDataSource : ProteomicsDataSource
     /// </summary>
     public override IEnumerable<IDisplayableSampleItem> GetSampleItems(string designFile)
     {
-        var (samples, groups) = GetSamplesAndGroups(designFile);
+        var (samples, _) = GetSamplesAndGroups(designFile);
         foreach (var item in samples)
             yield return item;
     }
@@ -73,18 +73,18 @@ public class SpectronautDataSource : ProteomicsDataSource
         if (filename == null || string.IsNullOrWhiteSpace(filename))
             return (false, new List<string> { "Empty filename" });
 
-        var retVal   = true;
+        var canImport   = true;
         var messages = new List<string>();
 
         if (!File.Exists(filename))
         {
-            retVal = false;
+            canImport = false;
             messages.Add("Selected file does not exist " + filename);
         }
 
         if (!designFileDefinition.IsFileNameValid(filename))
         {
-            retVal = false;
+            canImport = false;
             messages.Add("Selected filename " + filename +
                          " is not a valid Spectronaut design filename.");
         }
@@ -92,13 +92,13 @@ public class SpectronautDataSource : ProteomicsDataSource
         {
             // A file name no longer than the suffix has no run-specific prefix, so it is treated
             // as empty without calling the parser.
-            var baseOfTheName = Path.GetFileName(filename).Length <= designFileDefinition.SourceFileIndiciatorContent.Length ?
+            var baseOfTheName = Path.GetFileName(filename).Length <= designFileDefinition.SourceFileIndicatorContent.Length ?
                     string.Empty :
                     GetResultSpecificPartOfTheName(filename,designFileDefinition);
 
             if (string.IsNullOrWhiteSpace(baseOfTheName))
             {
-                retVal = false;
+                canImport = false;
                 messages.Add("Selected file " + filename +
                              " is not a valid Spectronaut design filename, because the base of the name is empty.");
             }
@@ -113,14 +113,14 @@ public class SpectronautDataSource : ProteomicsDataSource
                 foreach (var def in allDefs)
                     if (!files.Contains(GetStandardizedFileName(filename, def)))
                     {
-                        retVal = false;
+                        canImport = false;
                         messages.Add(
-                            $"No valid file of type ({def.SourceFileIndiciatorContent}) in {dir}");
+                            $"No valid file of type ({def.SourceFileIndicatorContent}) in {dir}");
                     }
             }
         }
 
-        return (retVal, messages);
+        return (canImport, messages);
     }
 
     /// <summary>
@@ -132,8 +132,7 @@ public class SpectronautDataSource : ProteomicsDataSource
 
         var baseOfTheName = GetResultSpecificPartOfTheName(filename, designFileDefinition);
 
-        var combine = Path.Combine(dir, baseOfTheName);
-        return combine;
+        return Path.Combine(dir, baseOfTheName);
     }
 
     /// <summary>
@@ -147,10 +146,10 @@ public class SpectronautDataSource : ProteomicsDataSource
         switch (def.SourceFileIndicatorType)
         {
             case SourceFileIndicatorType.Suffix :
-                if (!name.EndsWith(def.SourceFileIndiciatorContent))
+                if (!name.EndsWith(def.SourceFileIndicatorContent))
                     throw new ArgumentException(
-                        $"File ({name}) is not a valid type ({def.SourceFileIndiciatorContent})");
-                return name.Substring(0, name.Length - def.SourceFileIndiciatorContent.Length);
+                        $"File ({name}) is not a valid type ({def.SourceFileIndicatorContent})");
+                return name.Substring(0, name.Length - def.SourceFileIndicatorContent.Length);
             default :
                 throw new NotImplementedException();
         }
@@ -162,56 +161,56 @@ public class SpectronautDataSource : ProteomicsDataSource
     /// </summary>
     public SpectronautDesign GetDesign(string? fileToRead)
     {
-        var retVal = new SpectronautDesign();
+        var design = new SpectronautDesign();
 
         var lines = File.ReadAllLines(fileToRead!);
 
         var headerline = lines[0];
-        var retCsv     = headerline.Split(new string[] { "\t" }, StringSplitOptions.None).ToList();
+        var headers    = headerline.Split(new string[] { "\t" }, StringSplitOptions.None).ToList();
 
         // FindIndex returns -1 when a header is missing, and indexing a row with -1 then throws.
-        var filenameColumnIndex = retCsv.FindIndex(x =>
+        var filenameColumnIndex = headers.FindIndex(x =>
               x.ToUpper().Contains("FILE NAME"));
-        var referenceIndex = retCsv.FindIndex(x =>
+        var referenceIndex = headers.FindIndex(x =>
               x.ToUpper().Contains("IS REFERENCE"));
-        var runColumnIndex  = retCsv.FindIndex(x => x.ToUpper().Contains("RUN LABEL"));
-        var conditionColumn = retCsv.FindIndex(x => x.ToUpper().Contains("CONDITION"));
-        var replicateColumn = retCsv.FindIndex(x => x.ToUpper().Contains("REPLICATE"));
+        var runColumnIndex  = headers.FindIndex(x => x.ToUpper().Contains("RUN LABEL"));
+        var conditionColumn = headers.FindIndex(x => x.ToUpper().Contains("CONDITION"));
+        var replicateColumn = headers.FindIndex(x => x.ToUpper().Contains("REPLICATE"));
         // Any header containing "#" counts as the order column, and the first such header wins.
-        var orderColumn     = retCsv.FindIndex(x => x.ToUpper().Contains("#"));
+        var orderColumn     = headers.FindIndex(x => x.ToUpper().Contains("#"));
 
         var content = lines.Skip(1);
 
-        retVal.HeaderColumns = retCsv;
+        design.HeaderColumns = headers;
 
         var entries = new List<SpectronautConditionSetupEntry>();
 
         foreach (var line in content)
         {
-            var lineSpl  = line.Split('\t');
+            var fields = line.Split('\t');
             var condition =
-                lineSpl[conditionColumn] !=
+                fields[conditionColumn] !=
                 Constants.Global.SpectronautNotDefinedConditionString
-                    ? lineSpl[conditionColumn]
+                    ? fields[conditionColumn]
                     : string.Empty;
 
             var entry = new SpectronautConditionSetupEntry
             {
-                OriginalIndex = int.TryParse(lineSpl[orderColumn], out var o) ? o : 0,
-                RunLabel = lineSpl[runColumnIndex],
+                OriginalIndex = int.TryParse(fields[orderColumn], out var order) ? order : 0,
+                RunLabel = fields[runColumnIndex],
                 MarkedAsReference =
-                    bool.TryParse(lineSpl[referenceIndex], out var isReference) && isReference,
-                Replicate = lineSpl[replicateColumn],
+                    bool.TryParse(fields[referenceIndex], out var isReference) && isReference,
+                Replicate = fields[replicateColumn],
                 Condition = condition,
-                Filename  = lineSpl[filenameColumnIndex]
+                Filename  = fields[filenameColumnIndex]
             };
 
             entries.Add(entry);
         }
 
-        retVal.Entries = entries;
+        design.Entries = entries;
 
-        return retVal;
+        return design;
     }
 
     /// <summary>
@@ -294,8 +293,7 @@ public class SpectronautDataSource : ProteomicsDataSource
         switch (sourceFileDefinition.SourceFileIndicatorType)
         {
             case SourceFileIndicatorType.Suffix :
-                var combine = Path.Combine(dir, baseOfTheName + sourceFileDefinition.SourceFileIndiciatorContent);
-                return combine;
+                return Path.Combine(dir, baseOfTheName + sourceFileDefinition.SourceFileIndicatorContent);
             default :
                 throw new NotImplementedException();
         }
@@ -311,9 +309,7 @@ public class SpectronautDataSource : ProteomicsDataSource
         if (!Directory.Exists(dir))
             return new List<string>();
         var files = Directory.GetFiles(dir);
-        var fastas =
-            files.Where(x => x.EndsWith(".fasta", StringComparison.OrdinalIgnoreCase) || x.EndsWith(".fa", StringComparison.OrdinalIgnoreCase))
-                 .ToList();
-        return fastas;
+        return files.Where(x => x.EndsWith(".fasta", StringComparison.OrdinalIgnoreCase) || x.EndsWith(".fa", StringComparison.OrdinalIgnoreCase))
+                    .ToList();
     }
 }

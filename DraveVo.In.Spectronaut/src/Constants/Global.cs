@@ -16,7 +16,7 @@ internal static class Global
         set;
     } = SourceFileIndicatorType.Suffix;
 
-    public static string SpectonautProteinFileString
+    public static string SpectronautProteinFileString
     {
         get;
         set;

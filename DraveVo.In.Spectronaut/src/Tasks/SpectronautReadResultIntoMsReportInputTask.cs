@@ -66,8 +66,8 @@ public class SpectronautReadResultIntoMsReportInputTask : DraveVoTask
         var dir        = Path.GetDirectoryName(config.ProteomicsResultFileName);
         // A timestamp to the second names a new output folder beside the results, so earlier runs
         // are kept; two runs in the same second would share one.
-        var dt         = DateTime.Now.ToString("yyyy-MM-dd_HHmmss");
-        var folderName = "msreport_analysis_" + dt;
+        var timestamp  = DateTime.Now.ToString("yyyy-MM-dd_HHmmss");
+        var folderName = "msreport_analysis_" + timestamp;
         var combined   = Path.Combine(dir, folderName);
 
         inputForMsReport.Hack_SaveLocation = combined;
