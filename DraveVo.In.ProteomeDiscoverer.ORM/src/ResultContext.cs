@@ -54,8 +54,7 @@ public class ResultContext : SQLiteContext
          using var reader = command.ExecuteReader();
          while (reader.Read())
          {
-            var workflow = Deserialize.FromText<Workflow>(reader.GetString(0));
-            workflows.Add(workflow);
+            workflows.Add(Deserialize.FromText<Workflow>(reader.GetString(0)));
          }
          Workflows = workflows.ToArray();
       }
@@ -66,7 +65,7 @@ public class ResultContext : SQLiteContext
       EntityDataContainer<T2> container2,
       Action<T1, T2, Dictionary<string, object>> action)
    {
-      var connectionName = GetConnectionNames(container1.EntityDataType, container2.EntityDataType);
+      var connectionName = GetConnectionName(container1.EntityDataType, container2.EntityDataType);
       if (connectionName != null)
       {
          var stopwatch = Stopwatch.StartNew();
@@ -98,7 +97,7 @@ public class ResultContext : SQLiteContext
          Logger.Error($"No connection found between '{container1.Name}' and '{container2.Name}'.");
    }
 
-   private string? GetConnectionNames(DataType parent, DataType child)
+   private string? GetConnectionName(DataType parent, DataType child)
    {
       // The XOR checks make the match independent of order: each ID column must equal exactly one
       // of the two types. When parent and child are the same type, both sides of each XOR are

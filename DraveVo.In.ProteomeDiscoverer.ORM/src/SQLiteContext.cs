@@ -33,8 +33,8 @@ public class SQLiteContext : DataContext
       // Table names are inserted into the SQL text as they are, so they must be valid identifiers.
       var commandText = new System.Text.StringBuilder($"SELECT * FROM {tableName}");
       // Null or blank join names are ignored, which lets callers pass an optional subset table.
-      foreach (var nj in naturalJoins.Where(n => !string.IsNullOrWhiteSpace(n)))
-         commandText.Append($" NATURAL JOIN {nj}");
+      foreach (var joinedTable in naturalJoins.Where(n => !string.IsNullOrWhiteSpace(n)))
+         commandText.Append($" NATURAL JOIN {joinedTable}");
 
       // Disposing the command while its reader is open leaves the command to the reader, which
       // disposes it when it is closed.
@@ -45,8 +45,8 @@ public class SQLiteContext : DataContext
    public async Task<IDataReader> ReadTableAsync(string tableName, params string[] naturalJoins)
    {
       var commandText = new System.Text.StringBuilder($"SELECT * FROM {tableName}");
-      foreach (var nj in naturalJoins.Where(n => !string.IsNullOrWhiteSpace(n)))
-         commandText.Append($" NATURAL JOIN {nj}");
+      foreach (var joinedTable in naturalJoins.Where(n => !string.IsNullOrWhiteSpace(n)))
+         commandText.Append($" NATURAL JOIN {joinedTable}");
 
       var command = CreateCommand(commandText.ToString());
       return await command.ExecuteReaderAsync();

@@ -35,7 +35,7 @@ public class DataDistributionValueTransformer : ValueTransformer
 
     protected override object Transform(object value)
     {
-        var dict = new Dictionary<string, object>();
+        var values = new Dictionary<string, object>();
         if (value is byte[] data)
         {
             // Each box takes an equal slice of the blob, e.g. 40 bytes over 4 boxes gives 10 bytes
@@ -48,15 +48,15 @@ public class DataDistributionValueTransformer : ValueTransformer
             foreach (var box in boxes)
             {
                 // Box positions start at 1, so position 3 with 10-byte slots starts at byte 20.
-                var xstart = (box.Position - 1) * boxSize;
-                var converted = converter.Invoke(data, xstart);
+                var start = (box.Position - 1) * boxSize;
+                var converted = converter.Invoke(data, start);
                 // A zero marker byte means the box has no value, so it is left out of the
                 // dictionary.
-                if (isShort && (data[xstart + boxSize - 1] == 0))
+                if (isShort && (data[start + boxSize - 1] == 0))
                     continue;
-                dict[box.Name] = converted;
+                values[box.Name] = converted;
             }
         }
-        return dict;
+        return values;
     }
 }
