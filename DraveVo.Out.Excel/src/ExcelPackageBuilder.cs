@@ -52,7 +52,7 @@ public class ExcelPackageBuilder
                     return null;
                 }
 
-                TryBuildAndAddNewWorksheetFromSheet(workbook, sheet);
+                BuildAndAddNewWorksheetFromSheet(workbook, sheet);
             }
         }
         catch
@@ -64,7 +64,7 @@ public class ExcelPackageBuilder
         return newPackage;
     }
 
-    private void TryBuildAndAddNewWorksheetFromSheet(ExcelWorkbook workbook, Sheet sheet)
+    private void BuildAndAddNewWorksheetFromSheet(ExcelWorkbook workbook, Sheet sheet)
     {
         ExcelWorksheet worksheet = workbook.Worksheets.Add(sheet.Template.Name);
         worksheet.CodeModule.Code = sheet.MacroCode;
@@ -161,10 +161,10 @@ public class ExcelPackageBuilder
         {
             // The leaf header is merged down to just above the data, so that headers of different
             // depth all end on the same row.
-            int dataRowHeight1 = locator.DataStartRow - locator.CurrentRow;
-            locator.RangeFromCurrentLocation(1, dataRowHeight1).Merge = true;
+            int headerHeight = locator.DataStartRow - locator.CurrentRow;
+            locator.RangeFromCurrentLocation(1, headerHeight).Merge = true;
 
-            int tmpSavedLocationRow = locator.CurrentRow;
+            int headerRow = locator.CurrentRow;
             locator.CurrentRow = locator.DataStartRow;
             // The script writes one data row per call, until it returns false.
             while (engine.Context.UpdateRowBasedOnCurrentState())
@@ -172,7 +172,7 @@ public class ExcelPackageBuilder
                 locator.CurrentRow++;
             }
 
-            locator.CurrentRow = tmpSavedLocationRow;
+            locator.CurrentRow = headerRow;
             locator.CurrentColumn++;
         }
     }

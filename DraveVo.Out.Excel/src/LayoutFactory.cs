@@ -90,8 +90,7 @@ public static class LayoutFactory
                     continue;
                 }
 
-                VbaModule module = ImportVbaModule(moduleRef, rootPath);
-                vbaModules.Add(module);
+                vbaModules.Add(ImportVbaModule(moduleRef, rootPath));
             }
 
             // columns
@@ -132,14 +131,13 @@ public static class LayoutFactory
                 throw new ArgumentException("Unexpected type");
         }
 
-        var code = Path.Combine(rootPath, moduleRef.Path);
-        if (!File.Exists(code))
+        var modulePath = Path.Combine(rootPath, moduleRef.Path);
+        if (!File.Exists(modulePath))
         {
-            throw new ArgumentException("Referenced file does not exist " + code);
+            throw new ArgumentException("Referenced file does not exist " + modulePath);
         }
 
-        var content = File.ReadAllText(code);
-        return new VbaModule { Name = moduleRef.Name, Type = type, Code = content };
+        return new VbaModule { Name = moduleRef.Name, Type = type, Code = File.ReadAllText(modulePath) };
     }
 
     /// <summary>
@@ -207,18 +205,15 @@ public static class LayoutFactory
             {
                 // If no direct match, try to match individually.
                 accessors = termNames
-                    .SelectMany(termName => container.Accessors.Select(accessor => new { termName, accessor }))
-                    .Where(pair => pair.accessor.Semantics.Contains(pair.termName))
-                    .Select(pair => pair.accessor);
+                    .SelectMany(termName => container.Accessors.Where(accessor => accessor.Semantics.Contains(termName)));
             }
         }
         else if (!string.IsNullOrWhiteSpace(template.PropertyName))
         {
             // If it's a property, there is only one accessor with that name.
             accessors = template.PropertyName.Split('|')
-                .Select(propertyName => new { propertyName, accessor = container.GetRegisteredAccessorOrDefault(propertyName) })
-                .Where(pair => pair.accessor != null)
-                .Select(pair => pair.accessor);
+                .Select(container.GetRegisteredAccessorOrDefault)
+                .Where(accessor => accessor != null);
         }
 
         return accessors.FirstOrDefault();
