@@ -34,7 +34,7 @@ namespace DraveVo.Processor
       // Each run starts a new provider seeded with the configuration, so tasks share data only
       // within one run.
       dataProvider.Add(processingConfiguration, null, "configuration");
-      var sw = Stopwatch.StartNew();
+      var stopwatch = Stopwatch.StartNew();
       try {
         foreach (var task in tasks) {
           // Once cancellation is requested, the remaining tasks are skipped rather than started.
@@ -46,14 +46,14 @@ namespace DraveVo.Processor
           return false;
         }
 
-        sw.Stop();
+        stopwatch.Stop();
 
-        log.Info("All tasks finished (time: " + TextHelper.Format(sw.Elapsed) + ").");
+        log.Info("All tasks finished (time: " + TextHelper.Format(stopwatch.Elapsed) + ").");
       }
       catch (Exception ex) {
         // Any task exception ends the run and is logged and reported as false instead of being
         // rethrown.
-        sw.Stop();
+        stopwatch.Stop();
         log.Error(ex);
         return false;
       }

@@ -32,7 +32,7 @@ namespace DraveVo.Processor
       // A missing configuration or primary data source both throw, with the configuration named as
       // the argument.
       if (processingConfiguration == null || processingConfiguration.PrimaryDataSource == null) {
-        throw new ArgumentNullException("processingConfiguration");
+        throw new ArgumentNullException(nameof(processingConfiguration));
       }
 
       List<DraveVoTask> tasks;
@@ -80,8 +80,7 @@ namespace DraveVo.Processor
         tasks = new List<DraveVoTask>();
       }
 
-      var processPipeline = new ProcessPipeline(processingConfiguration, tasks);
-      return processPipeline;
+      return new ProcessPipeline(processingConfiguration, tasks);
     }
   }
 }
