@@ -1,6 +1,6 @@
 namespace DraveVo.QualityControlImageProvider.Constants
 {
-    internal static class  Global
+    internal static class Global
     {
         /// <summary>
         /// Shared key between the task that stores the QC data and the cleanup task; both sides

@@ -24,13 +24,6 @@ namespace DraveVo.QualityControlImageProvider.Model
 
             foreach (var filePath in FilePaths)
             {
-                var cancellationToken = CancellationToken.None;
-
-                if (cancellationToken.IsCancellationRequested)
-                {
-                    return;
-                }
-
                 // Deletes run in the background without being awaited; a failed delete is
                 // swallowed and the file stays behind.
                 Task.Run(() =>

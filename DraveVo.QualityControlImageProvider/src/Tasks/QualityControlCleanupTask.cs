@@ -24,7 +24,7 @@ namespace DraveVo.QualityControlImageProvider.Tasks
                 {
                     // A value of another type under the key is only logged; the cast below then
                     // yields null and nothing is disposed.
-                    if (!(qcDataObj is QCData))
+                    if (qcDataObj is not QCData)
                     {
                         Log.Warn($"qcData is not {nameof(QCData)}??? Pfft.");
                     }

@@ -33,7 +33,7 @@ namespace DraveVo.QualityControlImageProvider.Tasks
                 return;
             }
 
-            var arscriptPath = FileHelper.FormatRFriendly(config.QCFileName);
+            var rScriptPath = FileHelper.FormatRFriendly(config.QCFileName);
             var resultPath = FileHelper.FormatRFriendly(config.ProteomicsResultFileName);
             // One base temp name; the R script is given only this name and must write the four
             // files with the suffixes below, e.g. "x.png" becomes "x_1.png".
@@ -79,7 +79,7 @@ namespace DraveVo.QualityControlImageProvider.Tasks
 
                 // Builds R named-vector entries, e.g. 'Sample A'='a.raw' or, with several files,
                 // 'Sample B'=c('b1.raw', 'b2.raw').
-                var samples = samplesContainer.Items.ToArray().Select(s => $"'{EscapeRString(s.DisplayName)}'={GetFileName(s, isTMT)}");
+                var samples = samplesContainer.Items.Select(s => $"'{EscapeRString(s.DisplayName)}'={GetFileName(s, isTMT)}");
                 if (cancellationToken.IsCancellationRequested)
                 {
                     return;
@@ -91,7 +91,7 @@ namespace DraveVo.QualityControlImageProvider.Tasks
                     return;
                 }
 
-                engine.SendRawCommand($"source({arscriptPath})");
+                engine.SendRawCommand($"source({rScriptPath})");
                 if (cancellationToken.IsCancellationRequested)
                 {
                     return;
