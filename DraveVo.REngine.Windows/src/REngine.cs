@@ -64,8 +64,7 @@ namespace DraveVo.REngine.Windows
 
                 // If the token is already cancelled, the callback runs here before StartProcess,
                 // when runningProcess is false, so it returns without effect.
-                cancellationTokenReg = cancellationToken.Register(
-                    () => { CancelProcess(); });
+                cancellationTokenReg = cancellationToken.Register(() => CancelProcess());
             }
         }
 
@@ -85,7 +84,6 @@ namespace DraveVo.REngine.Windows
             }
         }
 
-        // Permit [14.4.1]
         private void CancelProcess(int maxDelayMilliseconds = 100)
         {
             // Nothing to cancel
@@ -105,11 +103,10 @@ namespace DraveVo.REngine.Windows
             // We timed out. Kill the process.
             process.Kill();
 
-            // the process has benn killed.
+            // the process has been killed.
             killed = true;
         }
 
-        // Permit [14.4.3]
         private void DetachProcess()
         {
             // Disposing the registration first keeps the cancel callback from running again after
@@ -165,11 +162,9 @@ namespace DraveVo.REngine.Windows
             if (process == null)
                 return;
 
-            // Permit [14.4.3]
             if (!cleaned)
                 DetachProcess();
 
-            // Permit [14.4.6]
             if (!killed)
                 process.Dispose();
 
@@ -192,7 +187,6 @@ namespace DraveVo.REngine.Windows
             return Directory.GetDirectories(directory).LastOrDefault();
         }
 
-        // Permit [14.4.4.3]
         public bool WaitFinished(int checkFrequencyMilliseconds)
         {
             if (process.HasExited)
@@ -202,7 +196,7 @@ namespace DraveVo.REngine.Windows
             // true.
             process.WaitForExit(checkFrequencyMilliseconds);
 
-            return process.HasExited ? true : false;
+            return process.HasExited;
         }
     }
 }
