@@ -84,7 +84,7 @@ namespace DraveVo.UI
 								  where subset.Detail != null
 								  select subset.Detail;
 
-					var list = new List<Subset>();
+					var subsets = new List<Subset>();
 					foreach (DataTypeSubsetDetail detail in details)
 					{
 						// A new reader is created for each detail, so TypeName set by one filter
@@ -92,10 +92,9 @@ namespace DraveVo.UI
 						var dataTypeFilterReader = new FilterReader(entityDataType);
 						var sequence = Sequence.FromText(detail.CreationHint);
 						var node = dataTypeFilterReader.ReadNode(sequence);
-						list.Add(new Subset(detail, new Node[] { node }));
+						subsets.Add(new Subset(detail, new Node[] { node }));
 					}
-					var container = new SubsetContainer(entityDataType, list);
-					filterPanel.SubsetContainers.Add(container);
+					filterPanel.SubsetContainers.Add(new SubsetContainer(entityDataType, subsets));
 				}
 			}
 		}

@@ -28,12 +28,12 @@ namespace FilterParser.Conditions
 
 			string boxName = reader.GetBoxName(reader.TypeName, property, value);
 			// The nested node's first child supplies the comparison predicate and the level value.
-			var op = reader.ReadNode(sequence).Nodes.First();
-			string dataDistributionName = reader.GetValue("TargetProtein", property, op.Value);
+			var operatorNode = reader.ReadNode(sequence).Nodes.First();
+			string dataDistributionName = reader.GetValue("TargetProtein", property, operatorNode.Value);
 
 			// The property text falls back to an empty string, because the property name can be
 			// null when the marker is absent.
-			return new Node(propertyText ?? "", op.Predicate + " " + dataDistributionName, "in '" + boxName +  "'");
+			return new Node(propertyText ?? "", operatorNode.Predicate + " " + dataDistributionName, "in '" + boxName +  "'");
 		}
 	}
 }

@@ -21,7 +21,7 @@ namespace DraveVo.UI.Model
         /// <summary>
         /// The template's ID is taken from the item's Key.
         /// </summary>
-        public static SampleTemplate FromSampleGroup(SampleItem sampleItem)
+        public static SampleTemplate FromSampleItem(SampleItem sampleItem)
         {
             return new SampleTemplate()
             {
