@@ -179,18 +179,16 @@ namespace DraveVo.UI.Wpf
                 case ProcessingState.Cancelling:
                     break;
             }
-
-            await Task.CompletedTask;
         }
 
         private bool CheckOverwrite()
         {
             if (File.Exists(vm.Settings.IO.OutputFilename))
             {
-                var res = MessageBox.Show("Output file already exists.\nShould it be overwritten?", "Warning",
+                var answer = MessageBox.Show("Output file already exists.\nShould it be overwritten?", "Warning",
                     MessageBoxButton.YesNo);
 
-                if (res == MessageBoxResult.No)
+                if (answer == MessageBoxResult.No)
                     return false;
             }
 
@@ -213,44 +211,44 @@ namespace DraveVo.UI.Wpf
             var samples = samplePanel.GetFinalSamples();
             var ratios = samplePanel.GetFinalRatios();
 
-            var s = vm.Settings;
+            var settings = vm.Settings;
 
             // Both selected containers are dereferenced without a null check. InitSettings, or the
             // constructor defaults, is what keeps them set.
-            var adp = new AdditionalProcessingConfig()
+            var additionalProcessing = new AdditionalProcessingConfig()
             {
-                ImputationStrategy = s.AdditionalProcessing.SelectedImputationStrategyContainer.Strategy,
-                NormalizationStrategy = s.AdditionalProcessing.SelectedNormalizationStrategyContainer.Strategy,
-                DoLimma = s.AdditionalProcessing.DoLimma,
-                RawIntensityThreshold = s.AdditionalProcessing.RawIntensityThreshold,
-                ServerUri = s.AdditionalProcessing.ServerUri,
+                ImputationStrategy = settings.AdditionalProcessing.SelectedImputationStrategyContainer.Strategy,
+                NormalizationStrategy = settings.AdditionalProcessing.SelectedNormalizationStrategyContainer.Strategy,
+                DoLimma = settings.AdditionalProcessing.DoLimma,
+                RawIntensityThreshold = settings.AdditionalProcessing.RawIntensityThreshold,
+                ServerUri = settings.AdditionalProcessing.ServerUri,
             };
 
             var processingConfiguration = new ProcessingConfiguration
             {
                 Token = token,
 
-                UseImputation = s.Processing.Impute,
-                CreateHyperlinks = s.Processing.CreateHyperlinks,
-                ShowPeptideGroups = s.Processing.ShowPeptideGroups,
-                ShowPeptideIsoforms = s.Processing.ShowPeptideIsoforms,
-                ShowPSMs = s.Processing.ShowPSMs,
-                ShowIons = s.Processing.ShowIons,
-                ShowQC = s.Processing.CreateQC,
-                ShowAnalysisSummary = s.Processing.CreateAnalysisSummary,
-                PsmsOnly = s.Processing.PsmsOnly,
-                MinColorValue = double.Parse(s.Processing.MinColorValueAsText ?? "0"),
-                MidColorValue = double.Parse(s.Processing.MidColorValueAsText ?? "0"),
-                MaxColorValue = double.Parse(s.Processing.MaxColorValueAsText ?? "0"),
+                UseImputation = settings.Processing.Impute,
+                CreateHyperlinks = settings.Processing.CreateHyperlinks,
+                ShowPeptideGroups = settings.Processing.ShowPeptideGroups,
+                ShowPeptideIsoforms = settings.Processing.ShowPeptideIsoforms,
+                ShowPSMs = settings.Processing.ShowPSMs,
+                ShowIons = settings.Processing.ShowIons,
+                ShowQC = settings.Processing.CreateQC,
+                ShowAnalysisSummary = settings.Processing.CreateAnalysisSummary,
+                PsmsOnly = settings.Processing.PsmsOnly,
+                MinColorValue = double.Parse(settings.Processing.MinColorValueAsText ?? "0"),
+                MidColorValue = double.Parse(settings.Processing.MidColorValueAsText ?? "0"),
+                MaxColorValue = double.Parse(settings.Processing.MaxColorValueAsText ?? "0"),
 
 
-                ProteomicsResultFileName = s.IO.InputFilename,
-                OutputFileName = s.IO.OutputFilename,
+                ProteomicsResultFileName = settings.IO.InputFilename,
+                OutputFileName = settings.IO.OutputFilename,
                 LayoutFileName = Path.Combine("Resources", layoutSelector.LayoutFilename),
                 PrimaryDataSource = layoutSelector.DataSource,
                 Samples = samples,
                 TargetRatios = ratios,
-                AdditionalProcessing = adp
+                AdditionalProcessing = additionalProcessing
             };
 
             var dataProvider = new DataProvider();
@@ -265,14 +263,13 @@ namespace DraveVo.UI.Wpf
 
             var pipeline = ProcessorFactory.CreateProcessPipeline(processingConfiguration, dataProvider);
 
-            var succ1 = false;
+            var succeeded = false;
 
             try
             {
-                // The pipeline runs on a pool thread so the window stays responsive. succ1 stays
+                // The pipeline runs on a pool thread so the window stays responsive. succeeded stays
                 // false if Execute throws.
-                var task = Task.Run(async () => succ1 = await pipeline.Execute());
-                await task;
+                await Task.Run(async () => succeeded = await pipeline.Execute());
 
                 // A cancelled run returns here and skips the final switch to Idle. That is fine
                 // because the cancel click has already switched the state to Idle.
@@ -287,7 +284,7 @@ namespace DraveVo.UI.Wpf
                     "If you are not sure about the reason and want to be 100% safe, restart the program.");
             }
 
-            if (succ1 == true)
+            if (succeeded)
             {
                 try
                 {
@@ -298,7 +295,7 @@ namespace DraveVo.UI.Wpf
                     {
                         Dispatcher.Invoke(() =>
                         {
-                            if (s.IO.OpenAfterProcessing)
+                            if (settings.IO.OpenAfterProcessing)
                             {
                                 log.Info("Opening result file...");
 
