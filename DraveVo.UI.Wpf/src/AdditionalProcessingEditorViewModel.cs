@@ -34,7 +34,7 @@ namespace DraveVo.UI.Wpf
             };
         }
 
-        private System.Collections.Generic.List<ImputationStrategyContainer> GetHardcodedImputationStrategies()
+        private List<ImputationStrategyContainer> GetHardcodedImputationStrategies()
         {
             return new List<ImputationStrategyContainer>
             {
@@ -56,11 +56,11 @@ namespace DraveVo.UI.Wpf
         {
             // SingleOrDefault throws if two entries share a name, so every Name in these lists has
             // to stay unique.
-            var storedIm = AvailableImputationStrategies.SingleOrDefault(x => x.Name == settings.SelectedImputationStrategyContainer?.Name);
-            var storedNorm = AvailableNormalizationStrategies.SingleOrDefault(x => x.Name == settings.SelectedNormalizationStrategyContainer?.Name);
+            var storedImputation = AvailableImputationStrategies.SingleOrDefault(x => x.Name == settings.SelectedImputationStrategyContainer?.Name);
+            var storedNormalization = AvailableNormalizationStrategies.SingleOrDefault(x => x.Name == settings.SelectedNormalizationStrategyContainer?.Name);
 
-            settings.SelectedImputationStrategyContainer = storedIm ?? AvailableImputationStrategies.First();
-            settings.SelectedNormalizationStrategyContainer = storedNorm ?? AvailableNormalizationStrategies.First();
+            settings.SelectedImputationStrategyContainer = storedImputation ?? AvailableImputationStrategies.First();
+            settings.SelectedNormalizationStrategyContainer = storedNormalization ?? AvailableNormalizationStrategies.First();
 
             Settings = settings;
         }

@@ -50,7 +50,7 @@ namespace DraveVo.UI.Wpf.Controls
 								  where subset.Detail != null
 								  select subset.Detail;
 
-					var list = new List<Subset>();
+					var subsets = new List<Subset>();
 					foreach (DataTypeSubsetDetail detail in details)
 					{
 						// A new reader is created for each detail, so TypeName set by one filter
@@ -58,9 +58,9 @@ namespace DraveVo.UI.Wpf.Controls
 						var dataTypeFilterReader = new FilterReader(entityDataType);
 						var sequence = Sequence.FromText(detail.CreationHint);
 						var node = dataTypeFilterReader.ReadNode(sequence);
-						list.Add(new Subset(detail, new Node[] { node }));
+						subsets.Add(new Subset(detail, new Node[] { node }));
 					}
-					SubsetContainers.Add(new SubsetContainer(entityDataType, list));
+					SubsetContainers.Add(new SubsetContainer(entityDataType, subsets));
 				}
 			}
 		}
