@@ -58,7 +58,7 @@ namespace DraveVo.UI.Wpf.Controls
         /// </summary>
         private void RefreshWatermarkVisibility(RoutedEventArgs e)
         {
-            var textBox = ((TextBox)e.Source);
+            var textBox = (TextBox)e.Source;
 
             ((TextBlock)textBox.Tag).Visibility = !textBox.IsFocused && string.IsNullOrWhiteSpace(textBox.Text) ? Visibility.Visible : Visibility.Hidden;
         }

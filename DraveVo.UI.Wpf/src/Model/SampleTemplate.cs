@@ -16,16 +16,12 @@ namespace DraveVo.UI.Wpf.Model
 		[XmlElement]
 		public bool IsEnabled { get; set; }
 
-		/// <summary>
-		/// Assumes the parent item implements both IItemWithStringKey and IDisplayableItemBase;
-		/// otherwise the casts throw InvalidCastException.
-		/// </summary>
 		public static SampleTemplate FromSampleContainer(DisplayableSampleItemContainer itemContainer)
 		{
 			return new SampleTemplate
 			{
-				ID = ((IItemWithStringKey)itemContainer.ParentItem).Key,
-				DisplayName = ((IDisplayableItemBase)itemContainer.ParentItem).DisplayName,
+				ID = itemContainer.ParentItem.Key,
+				DisplayName = itemContainer.ParentItem.DisplayName,
 				IsEnabled = itemContainer.IsEnabled
 			};
 		}

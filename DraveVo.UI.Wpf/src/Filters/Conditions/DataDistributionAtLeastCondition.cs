@@ -16,22 +16,21 @@ namespace DraveVo.UI.Wpf.Filters.Conditions
 		public override Node CreateNode(FilterReader reader, Sequence sequence, string name)
 		{
 			Dictionary<string, string> filterProperties = sequence.ReadFilterConditionProperties();
-			string? property1 = sequence.ReadPropertyName();
+			string? propertyName = sequence.ReadPropertyName();
 			string? value = sequence.ReadConstantValue();
-			string property2 = property1!;
+			string displayName = propertyName!;
 			// The display hint, when present, replaces the column name shown.
 			if (filterProperties.TryGetValue("NamedComparableFilterCondition/DisplayPropertyHint", out string? displayPropertyHint))
 			{
-				property2 = displayPropertyHint;
+				displayName = displayPropertyHint;
 			}
 			// Drops the "position_id_" prefix, so "position_id_2" becomes "2".
-			string v = value!.Substring(positionPrefix.Length);
+			string count = value!.Substring(positionPrefix.Length);
 			// The nested filter is read from the same sequence; its first child supplies the
 			// predicate and the value translated through GetValue.
-			Node conditionNode = reader.ReadNode(sequence);
-			conditionNode = conditionNode.Nodes.First();
-			string newCondition = reader.GetValue("TargetProtein", property1!, conditionNode.Value);
-			return new Node(property2 ?? "", conditionNode.Predicate + " " + newCondition, "in at least '" + v + "' Counts");
+			Node conditionNode = reader.ReadNode(sequence).Nodes.First();
+			string displayValue = reader.GetValue("TargetProtein", propertyName!, conditionNode.Value);
+			return new Node(displayName ?? "", conditionNode.Predicate + " " + displayValue, "in at least '" + count + "' Counts");
 		}
 	}
 }
