@@ -154,11 +154,11 @@ namespace DraveVo.In.ProteomeDiscoverer.Tasks
 		/// sub-database and then the engine parameters, in that order. The score filter text is
 		/// returned separately because the caller appends it only after the FDR sentence.
 		/// </summary>
-		private void PrintAmanda(WorkflowNode nodeXml, string serverDBFilename, out string scoreFilter)
+		private void PrintAmanda(WorkflowNode node, string serverDBFilename, out string scoreFilter)
 		{
 			string validationNodeName = null;
 
-			if (nodeXml.FriendlyName.StartsWith("MS Amanda"))
+			if (node.FriendlyName.StartsWith("MS Amanda"))
 			{
 				// The MS Amanda version is read from the installed core DLL, because the workflow
 				// node does not carry it. The install folder is looked up in the registry under
@@ -171,9 +171,9 @@ namespace DraveVo.In.ProteomeDiscoverer.Tasks
 			}
 			else
 			{
-				validationNodeName = $"{nodeXml.FriendlyName} v{nodeXml.MainVersion}.{nodeXml.MinorVersion}";
+				validationNodeName = $"{node.FriendlyName} v{node.MainVersion}.{node.MinorVersion}";
 
-				if (nodeXml.FriendlyName.StartsWith("Sequest"))
+				if (node.FriendlyName.StartsWith("Sequest"))
 				{
 					validationNodeName += " (Eng, J K et al. Journal of the American Society for Mass Spectrometry vol. 5,11 (1994): 976-89)";
 					scoreFilter = "Additional high quality filtering by setting a minimum SequestHT Xcorr of 1.90 for charge 2, 2.30 for charge 3 and 2.60 for charge 4 on PSM level was applied.";
@@ -205,7 +205,7 @@ namespace DraveVo.In.ProteomeDiscoverer.Tasks
 
 			// The FASTA parameter holds a semicolon-separated list of names; entries starting with
 			// "PD_Contaminants" are dropped so that only search databases are reported.
-			var databases = nodeXml.ProcessingNodeParameters
+			var databases = node.ProcessingNodeParameters
 				.FirstOrDefault(p => p.Name.StartsWith("Fasta"))?.Value.Split(';')
 				.Select(s => s.Trim())
 				.Where(v => !v.StartsWith("PD_Contaminants"))
@@ -237,15 +237,15 @@ namespace DraveVo.In.ProteomeDiscoverer.Tasks
 				builder.AppendLine(usedSubDatabase);
 			}
 
-			PrintAmandaParameters(nodeXml);
+			PrintAmandaParameters(node);
 		}
 
-		private void PrintAmandaParameters(WorkflowNode nodeXml)
+		private void PrintAmandaParameters(WorkflowNode node)
 		{
 			builder.AppendLine($"The following search parameters were used: ");
-			PrintAmandaModifications(nodeXml);
+			PrintAmandaModifications(node);
 
-			var enzyme = nodeXml.ProcessingNodeParameters.FirstOrDefault(p => p.Name.StartsWith("Enzyme"));
+			var enzyme = node.ProcessingNodeParameters.FirstOrDefault(p => p.Name.StartsWith("Enzyme"));
 			if (enzyme != null && enzyme.Value.Contains("Trypsin"))
 			{
 				builder.AppendLine("Monoisotopic masses were searched within unrestricted protein masses for tryptic enzymatic specificity.");
@@ -254,32 +254,32 @@ namespace DraveVo.In.ProteomeDiscoverer.Tasks
 			// The tolerance is found by its intended purpose first, with the parameter name prefix
 			// as a fallback for nodes that do not set a purpose.
 			var peptideTolerance =
-				nodeXml.ProcessingNodeParameters.FirstOrDefault(p => p.IntendedPurpose == "PrecursorMassTolerance") ??
-				nodeXml.ProcessingNodeParameters.FirstOrDefault(p => p.Name.StartsWith("MS1"));
+				node.ProcessingNodeParameters.FirstOrDefault(p => p.IntendedPurpose == "PrecursorMassTolerance") ??
+				node.ProcessingNodeParameters.FirstOrDefault(p => p.Name.StartsWith("MS1"));
 			var formattedPeptideTolerance = FormatUnitValue(peptideTolerance.Value);
 
 			var fragmentTolerance =
-				nodeXml.ProcessingNodeParameters.FirstOrDefault(p =>
+				node.ProcessingNodeParameters.FirstOrDefault(p =>
 					p.IntendedPurpose == "FragmentMassTolerance") ??
-				nodeXml.ProcessingNodeParameters.FirstOrDefault(p => p.Name.StartsWith("MS2"));
+				node.ProcessingNodeParameters.FirstOrDefault(p => p.Name.StartsWith("MS2"));
 			var formattedFragmentTolerance = FormatUnitValue(fragmentTolerance.Value);
 
 			builder.AppendLine(
 				$"The peptide mass tolerance was set to {formattedPeptideTolerance} and the fragment mass tolerance to {formattedFragmentTolerance}.");
 
 			var missedCleavages =
-				nodeXml.ProcessingNodeParameters.FirstOrDefault(p => p.IntendedPurpose == "MaximumMissedCleavages") ??
-				nodeXml.ProcessingNodeParameters.FirstOrDefault(p => p.Name.StartsWith("MissedCleavages"));
+				node.ProcessingNodeParameters.FirstOrDefault(p => p.IntendedPurpose == "MaximumMissedCleavages") ??
+				node.ProcessingNodeParameters.FirstOrDefault(p => p.Name.StartsWith("MissedCleavages"));
 			var missedCleavagesCount = int.Parse(missedCleavages.Value);
 
 			builder.AppendLine($"The maximal number of missed cleavages was set to {missedCleavagesCount}.");
 		}
 
-		private void PrintAmandaModifications(WorkflowNode nodeXml)
+		private void PrintAmandaModifications(WorkflowNode node)
 		{
-			var fixedMods = GetModString(nodeXml, "^Stat", "fixed", "StaticModification");
-			var semiFixedMods = GetModString(nodeXml, "^SemiStat", "semi-fixed", null);
-			var variableMods = GetModString(nodeXml, "^Dyn", "variable", "DynamicModification");
+			var fixedMods = GetModString(node, "^Stat", "fixed", "StaticModification");
+			var semiFixedMods = GetModString(node, "^SemiStat", "semi-fixed", null);
+			var variableMods = GetModString(node, "^Dyn", "variable", "DynamicModification");
 
 			var combined = string.Join(", ", new[] {fixedMods, semiFixedMods, variableMods}.Where(m => !string.IsNullOrWhiteSpace(m)));
 
@@ -378,14 +378,14 @@ namespace DraveVo.In.ProteomeDiscoverer.Tasks
 			return unimodMap;
 		}
 
-		private string CreateModString(ProcessingNodeParameter parameter, Modification modXml)
+		private string CreateModString(ProcessingNodeParameter parameter, Modification modification)
 		{
 			// When the accession is not in the unimod map, the modification's own name is used
 			// instead.
-			unimodMap.TryGetValue(modXml.UnimodAccession, out var name);
+			unimodMap.TryGetValue(modification.UnimodAccession, out var name);
 			var aminoAcidNames =
 				TextHelper.GetListing(
-					modXml.GetAminoAcids().Select(a =>
+					modification.GetAminoAcids().Select(a =>
 						aminoAcids.FirstOrDefault(aa => aa.OneLetterCode == a)?.AminoAcidName?.ToLower() ?? a));
 
 			// "NModProtein" is checked before "NMod" because every name that contains the first
@@ -413,7 +413,7 @@ namespace DraveVo.In.ProteomeDiscoverer.Tasks
 				aminoAcidNames = "peptide C-Term";
 			}
 
-			return (name ?? modXml.Name) + " on " + aminoAcidNames;
+			return (name ?? modification.Name) + " on " + aminoAcidNames;
 		}
 
 		/// <summary>
