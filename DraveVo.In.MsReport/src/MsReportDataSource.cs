@@ -71,10 +71,10 @@ namespace DraveVo.In.MsReport
             }
             else
             {
-                var fn = Path.GetFileName(filename);
+                var fileName = Path.GetFileName(filename);
                 // A name no longer than the extension would make the substring length zero or
                 // negative, so it is treated as an empty root instead.
-                var nameRoot = fn.Length <= FileExtensions.MsReportDesign.Length
+                var nameRoot = fileName.Length <= FileExtensions.MsReportDesign.Length
                   ? string.Empty
                   : GetResultSpecificPartOfTheName(filename);
                 if (string.IsNullOrWhiteSpace(nameRoot))
@@ -150,10 +150,10 @@ namespace DraveVo.In.MsReport
         private string GetResultSpecificPartOfTheName(string filename, string fileExtension = null)
         {
             fileExtension ??= FileExtensions.MsReportDesign;
-            var fn = Path.GetFileName(filename);
+            var fileName = Path.GetFileName(filename);
             // Assumes the name ends with the extension; a shorter name throws. For "run1.design"
             // and a 7-character ".design" this returns "run1".
-            return fn.Substring(0, fn.Length - fileExtension.Length);
+            return fileName.Substring(0, fileName.Length - fileExtension.Length);
         }
 
         public string GetProteinFileName(string designFile)
