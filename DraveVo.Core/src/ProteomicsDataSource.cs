@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
 using DraveVo.Core.Model;
 
 namespace DraveVo.Core
@@ -10,12 +9,6 @@ namespace DraveVo.Core
     /// </summary>
     public abstract class ProteomicsDataSource
     {
-        /// <summary>
-        /// Matches runs of whitespace, hyphens and underscores, so each run collapses to one
-        /// underscore.
-        /// </summary>
-        private static readonly Regex NameNormalizationRegex = new Regex(@"[\s-_]+", RegexOptions.Compiled);
-
         /// <summary>
         /// File-dialog filter in "label|pattern" form; the default accepts every file.
         /// </summary>
@@ -55,7 +48,7 @@ namespace DraveVo.Core
         /// </summary>
         protected static string GetNormalizedName(string name)
         {
-            return NameNormalizationRegex.Replace(name.ToUpper().Trim(), "_");
+            return Helpers.GetNormalizedName(name);
         }
 
         public string Version { get; set; }
